@@ -55,6 +55,11 @@ namespace ElvoFen
         /// </summary>
         private static string mLastText = string.Empty;
 
+        /// <summary>
+        /// The folder of ElvoFen.exe, where the translation file and ElvoFen.ini lie.
+        /// </summary>
+        private static readonly string mProgramFolder = Path.GetDirectoryName(typeof(frmElvoFen).Assembly.Location);
+
         private I18N mI18N;
         private ini_File mSettings;
         private C_Capture mCapture;
@@ -122,12 +127,12 @@ namespace ElvoFen
             // The translation is applied before any part is created, so that a machine culture
             // the file lacks has already fallen back to the default language when the parts read
             // their text.
-            mI18N = new I18N(File.OpenRead(Path.Combine(Application.StartupPath, "ElvoFen.lang.xml")));
+            mI18N = new I18N(File.OpenRead(Path.Combine(mProgramFolder, "ElvoFen.lang.xml")));
             InitializeComponent();
             mI18N.Apply(this);
             InternationaliseControls();
 
-            mSettings = new ini_File(Path.Combine(Application.StartupPath, "ElvoFen.ini"));
+            mSettings = new ini_File(Path.Combine(mProgramFolder, "ElvoFen.ini"));
             LoadSettings();
 
             mTempDir = Path.Combine(Path.GetTempPath(), "ElvoFen", Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
