@@ -181,8 +181,9 @@ namespace Talsatec.Internationalisation
             reader.XmlResolver = null;
             reader.WhitespaceHandling = WhitespaceHandling.None;
             reader.ReadToFollowing("language");
-            // The alternative layout carries no default, so a fixed one is set here.
-            mDefaultLanguage = "en-gb";
+            // The alternative layout carries no default, so English, keyed like every language
+            // by the part before the hyphen, is set here.
+            mDefaultLanguage = "en";
             mLanguages.Clear();
             // First pass: collects each distinct part before the hyphen of every content element's
             // language attribute. Contains compares codes through the implicit string-to-Language

@@ -93,7 +93,7 @@ namespace Talsatec.Protection
             foreach (Match match in matches)
                 fileDate += match.Value;
 
-            string res = (int.Parse(fileDate) + int.Parse(volJuice.Substring(volJuice.Length - 11))).ToString();
+            string res = (int.Parse(fileDate) + long.Parse(volJuice.Substring(volJuice.Length - 11))).ToString();
 
             return res;
         }
