@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ElvoFen.Tests
+{
+    public class ItemActionTests
+    {
+        private static string Order(frmElvoFen window)
+        {
+            C_CapturedCollection items = Ui.Items(window);
+            string collection = string.Join(",", items.Cast<CaptureItem>().Select(i => i.ItemData.Title));
+            string rows = string.Join(",", Ui.Get<C_TableLayoutPanel>(window, "tblItems").Controls.Cast<CaptureItem>().Select(i => i.ItemData.Title));
+            Assert.Equal(collection, rows);
+            return collection;
+        }
+
+        [Fact]
+        public void MovesAndDeleteKeepRowsInOrderAndUndoBringsItemBack()
+        {
+            using (frmElvoFen window = Ui.WindowWithItems("A", "B", "C"))
+            {
+                C_CapturedCollection items = Ui.Items(window);
+                Ui.Click(items[0], "tsMToBottom");
+                Assert.Equal("B,C,A", Order(window));
+                Ui.Click(items[2], "tsMUp");
+                Assert.Equal("B,A,C", Order(window));
+                Ui.Click(items[2], "tsMToTop");
+                Assert.Equal("C,B,A", Order(window));
+                Ui.Click(items[0], "tsMDown");
+                Assert.Equal("B,C,A", Order(window));
+
+                Ui.Click(items[1], "tsMDelete");
+                Assert.Equal("B,A", Order(window));
+                window.Undo();
+                Assert.Equal("B,C,A", Order(window));
+                Assert.Contains("C text", items[1].GetTextArea().Text);
+                window.Redo();
+                Assert.Equal("B,A", Order(window));
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void IndentAndTypingAreUndoneAndRedone()
+        {
+            using (frmElvoFen window = Ui.WindowWithItems("A", "B"))
+            {
+                CaptureItem item = Ui.Items(window)[1];
+                Ui.Click(item, "tsMIndent");
+                Assert.True(item.Indented);
+                Assert.Equal(40, item.Margin.Left);
+                window.Undo();
+                Assert.False(item.Indented);
+                window.Redo();
+                Assert.True(item.Indented);
+
+                // Typing goes into the other item: under Mono an indent raises no TextChanged, so
+                // the item's next change is still taken for the indent's.
+                item = Ui.Items(window)[0];
+                Ui.Call(item, "TextArea_MouseUp", item.GetTextArea(), new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                item.GetTextArea().AppendText(" typed");
+                Assert.True(Ui.Items(window).Changed);
+                window.Undo();
+                Assert.DoesNotContain("typed", item.GetTextArea().Text);
+                window.Redo();
+                Assert.Contains("typed", item.GetTextArea().Text);
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void PasteAndClipboardGoThroughTheSelectedItem()
+        {
+            using (frmElvoFen window = Ui.WindowWithItems("A", "B"))
+            {
+                CaptureItem item = Ui.Items(window)[0];
+                Ui.Click(item, "tsMClipboard");
+                Assert.Contains("A text", Clipboard.GetText());
+
+                Clipboard.SetText("pasted words");
+                Ui.Call(item, "btnMore_Click", Ui.Get<Button>(item, "btnMore"), EventArgs.Empty);
+                Ui.Click(item, "tsMPaste");
+                Assert.Contains("pasted words", item.GetTextArea().Text);
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void DroppedTextFileLandsInTheItem()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllText(file, "dropped words");
+            using (frmElvoFen window = Ui.WindowWithItems("A"))
+            {
+                CaptureItem item = Ui.Items(window)[0];
+                var data = new System.Windows.Forms.DataObject(DataFormats.FileDrop, new[] { file });
+                Ui.Call(item, "CaptureItem_DragDrop", item, new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy));
+                Ui.Pump(20);
+                Assert.Contains("dropped words", item.GetTextArea().Text);
+                window.Close();
+            }
+            File.Delete(file);
+        }
+    }
+}
