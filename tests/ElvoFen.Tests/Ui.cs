@@ -44,7 +44,11 @@ namespace ElvoFen.Tests
 
         public static void Click(object owner, string menuItem)
         {
-            Get<ToolStripItem>(owner, menuItem).PerformClick();
+            object item = Get<object>(owner, menuItem);
+            if (item is ToolStripItem)
+                ((ToolStripItem)item).PerformClick();
+            else
+                ((Button)item).PerformClick();
             Pump();
         }
 
