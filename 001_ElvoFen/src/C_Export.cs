@@ -1101,8 +1101,8 @@ namespace ElvoFen
                     }
                     // The companion program is started with the folder path as its argument, only
                     // when there was at least one item; a failure to start is swallowed by the
-                    // catch.
-                    Process.Start(mTalsatecIdeasPath, destPath);
+                    // catch. The path is quoted, so a project name with spaces stays one argument.
+                    Process.Start(mTalsatecIdeasPath, "\"" + destPath + "\"");
                 }
             }
             catch

@@ -364,6 +364,8 @@ namespace ElvoFen
                 ////!!undraw the line in preparation for the next rectangle
                 Graphics gOff = Graphics.FromHwnd(IntPtr.Zero);
                 gOff.GetHdc();//Get the device context
+                gOff.ReleaseHdc();//A device context left held makes the Graphics fail when it is finalised
+                gOff.Dispose();
 
                 pictureBox1.Refresh();
                 #endregion
