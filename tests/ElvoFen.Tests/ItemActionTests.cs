@@ -89,20 +89,30 @@ namespace ElvoFen.Tests
         }
 
         [Fact]
-        public void DroppedTextFileLandsInTheItem()
+        public void DroppedFilesLandInTheItem()
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllText(file, "dropped words");
-            using (frmElvoFen window = Ui.WindowWithItems("A"))
+            string text = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            string wav = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+            File.WriteAllText(text, "dropped words");
+            File.WriteAllBytes(wav, new byte[] { 82, 73, 70, 70 });
+            using (frmElvoFen window = Ui.WindowWithItems("A", "B"))
             {
-                CaptureItem item = Ui.Items(window)[0];
-                var data = new System.Windows.Forms.DataObject(DataFormats.FileDrop, new[] { file });
-                Ui.Call(item, "CaptureItem_DragDrop", item, new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy));
-                Ui.Pump(20);
-                Assert.Contains("dropped words", item.GetTextArea().Text);
+                CaptureItem item = Ui.Items(window)[1];
+                foreach (string file in new[] { text, wav })
+                {
+                    var data = new System.Windows.Forms.DataObject(DataFormats.FileDrop, new[] { file });
+                    Ui.Call(item, "CaptureItem_DragDrop", item, new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy));
+                    Ui.Pump(20);
+                    if (file == text)
+                        Assert.Contains("dropped words", item.GetTextArea().Text);
+                }
+                Assert.True(item.HasCurrentAudioNote);
+                Assert.Equal(File.ReadAllBytes(wav), File.ReadAllBytes(item.ItemData.AudioNote));
+                Assert.EndsWith("1.wav", item.ItemData.AudioNote);
                 window.Close();
             }
-            File.Delete(file);
+            File.Delete(text);
+            File.Delete(wav);
         }
     }
 }
