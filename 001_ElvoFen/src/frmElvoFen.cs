@@ -110,13 +110,14 @@ namespace ElvoFen
         private ToolStripButton tsbUndo;
         private ToolStripButton tsbRedo;
         private ToolStripButton tsbPaste;
-        private ToolStripDropDownButton tsbSend;
-        private ToolStripMenuItem tsmiWord;
-        private ToolStripMenuItem tsmiPowerPoint;
-        private ToolStripMenuItem tsmiTalsatecIdeas;
-        private ToolStripMenuItem tsmiHeadings;
-        private ToolStripMenuItem tsmiContents;
-        private ToolStripMenuItem tsmiBibliography;
+        private C_CaptureToolStrip tsExport;
+        private ToolStripLabel tslSend;
+        private ToolStripButton tsbWord;
+        private ToolStripButton tsbPowerPoint;
+        private ToolStripButton tsbTalsatecIdeas;
+        private ToolStripButton tsbHeadings;
+        private ToolStripButton tsbContents;
+        private ToolStripButton tsbBibliography;
 
         #endregion
 
@@ -999,7 +1000,7 @@ namespace ElvoFen
 
         private void Export_NotifyTalsatecIdeasMenu()
         {
-            tsmiTalsatecIdeas.Enabled = false;
+            tsbTalsatecIdeas.Enabled = false;
         }
 
         #endregion
@@ -1016,9 +1017,9 @@ namespace ElvoFen
             mHighlightsKey = ReadKeyCombo("CaptureHighlights", new KeyCombo(Keys.D2, KeyModifiers.Control, KeyModifiers.Alt));
             mAreaKey = ReadKeyCombo("CaptureArea", new KeyCombo(Keys.D3, KeyModifiers.Control, KeyModifiers.Alt));
             mDesktopKey = ReadKeyCombo("CaptureDesktop", new KeyCombo(Keys.D4, KeyModifiers.Control, KeyModifiers.Alt));
-            tsmiHeadings.Checked = mExportHeadings;
-            tsmiContents.Checked = mExportContents;
-            tsmiBibliography.Checked = mExportBibliography;
+            tsbHeadings.Checked = mExportHeadings;
+            tsbContents.Checked = mExportContents;
+            tsbBibliography.Checked = mExportBibliography;
         }
 
         private void SaveSettings()
@@ -1175,13 +1176,13 @@ namespace ElvoFen
                 tsbUndo.Text = mI18N["Undo"];
                 tsbRedo.Text = mI18N["Redo"];
                 tsbPaste.Text = mI18N["Paste"];
-                tsbSend.Text = mI18N["Send project to"];
-                tsmiWord.Text = mI18N["Microsoft Word"];
-                tsmiPowerPoint.Text = mI18N["Microsoft PowerPoint"];
-                tsmiTalsatecIdeas.Text = mI18N["Talsatec Ideas"];
-                tsmiHeadings.Text = mI18N["Export headings"];
-                tsmiContents.Text = mI18N["Table of Contents"];
-                tsmiBibliography.Text = mI18N["Bibliography"];
+                tslSend.Text = mI18N["Send project to"];
+                tsbWord.Text = mI18N["Microsoft Word"];
+                tsbPowerPoint.Text = mI18N["Microsoft PowerPoint"];
+                tsbTalsatecIdeas.Text = mI18N["Talsatec Ideas"];
+                tsbHeadings.Text = mI18N["Export headings"];
+                tsbContents.Text = mI18N["Table of Contents"];
+                tsbBibliography.Text = mI18N["Bibliography"];
             }
             catch
             {
@@ -1228,31 +1229,36 @@ namespace ElvoFen
             this.tsbRedo = new ToolStripButton("Redo", null, (s, e) => Redo());
             this.tsbPaste = new ToolStripButton("Paste", null, (s, e) => PasteIntoSelectedItem());
 
-            this.tsmiWord = new ToolStripMenuItem("Microsoft Word", null, (s, e) => SendProjectToWord());
-            this.tsmiPowerPoint = new ToolStripMenuItem("Microsoft PowerPoint", null, (s, e) => SendProjectToPowerPoint());
-            this.tsmiTalsatecIdeas = new ToolStripMenuItem("Talsatec Ideas", null, (s, e) => SendProjectToTalsatecIdeas());
-            this.tsmiHeadings = new ToolStripMenuItem("Export headings", null, (s, e) => mExportHeadings = tsmiHeadings.Checked);
-            this.tsmiContents = new ToolStripMenuItem("Table of Contents", null, (s, e) => mExportContents = tsmiContents.Checked);
-            this.tsmiBibliography = new ToolStripMenuItem("Bibliography", null, (s, e) => mExportBibliography = tsmiBibliography.Checked);
-            this.tsmiHeadings.CheckOnClick = true;
-            this.tsmiContents.CheckOnClick = true;
-            this.tsmiBibliography.CheckOnClick = true;
-            this.tsbSend = new ToolStripDropDownButton("Send project to", null, this.tsmiWord, this.tsmiPowerPoint,
-                this.tsmiTalsatecIdeas, new ToolStripSeparator(), this.tsmiHeadings, this.tsmiContents, this.tsmiBibliography);
+            // The exports and their options sit on a second toolbar of plain buttons.
+            this.tslSend = new ToolStripLabel("Send project to");
+            this.tsbWord = new ToolStripButton("Microsoft Word", null, (s, e) => SendProjectToWord());
+            this.tsbPowerPoint = new ToolStripButton("Microsoft PowerPoint", null, (s, e) => SendProjectToPowerPoint());
+            this.tsbTalsatecIdeas = new ToolStripButton("Talsatec Ideas", null, (s, e) => SendProjectToTalsatecIdeas());
+            this.tsbHeadings = new ToolStripButton("Export headings", null, (s, e) => mExportHeadings = tsbHeadings.Checked);
+            this.tsbContents = new ToolStripButton("Table of Contents", null, (s, e) => mExportContents = tsbContents.Checked);
+            this.tsbBibliography = new ToolStripButton("Bibliography", null, (s, e) => mExportBibliography = tsbBibliography.Checked);
+            this.tsbHeadings.CheckOnClick = true;
+            this.tsbContents.CheckOnClick = true;
+            this.tsbBibliography.CheckOnClick = true;
+            this.tsExport = new C_CaptureToolStrip();
+            this.tsExport.Name = "tsExport";
+            this.tsExport.Renderer = new C_ToolStripRenderer();
+            this.tsExport.Items.AddRange(new ToolStripItem[] { this.tslSend, this.tsbWord, this.tsbPowerPoint, this.tsbTalsatecIdeas,
+                new ToolStripSeparator(), this.tsbHeadings, this.tsbContents, this.tsbBibliography });
 
             this.tsMain = new C_CaptureToolStrip();
             this.tsMain.Name = "tsMain";
             this.tsMain.Renderer = new C_ToolStripRenderer();
             this.tsMain.Items.AddRange(new ToolStripItem[] { this.tsbCapture, new ToolStripSeparator(), this.tsbNew, this.tsbOpen,
-                this.tsbSave, this.tsbSaveAs, new ToolStripSeparator(), this.tsbUndo, this.tsbRedo, this.tsbPaste,
-                new ToolStripSeparator(), this.tsbSend });
+                this.tsbSave, this.tsbSaveAs, new ToolStripSeparator(), this.tsbUndo, this.tsbRedo, this.tsbPaste });
 
             this.Controls.Add(this.tblItems);
+            this.Controls.Add(this.tsExport);
             this.Controls.Add(this.tsMain);
             this.Controls.Add(this.rtbTemp);
             this.Name = "frmElvoFen";
             this.Text = "ElvoFen";
-            this.ClientSize = new Size(800, 640);
+            this.ClientSize = new Size(1000, 640);
             this.Load += new EventHandler(this.frmElvoFen_Load);
             this.FormClosing += new FormClosingEventHandler(this.frmElvoFen_FormClosing);
         }

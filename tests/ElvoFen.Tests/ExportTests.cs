@@ -22,8 +22,8 @@ namespace ElvoFen.Tests
             {
                 using (frmElvoFen window = Ui.WindowWithItems("A", "B"))
                 {
-                    Assert.True(Ui.Get<ToolStripMenuItem>(window, "tsmiTalsatecIdeas").Enabled);
-                    Ui.Click(window, "tsmiTalsatecIdeas");
+                    Assert.True(Ui.Get<ToolStripButton>(window, "tsbTalsatecIdeas").Enabled);
+                    Ui.Click(window, "tsbTalsatecIdeas");
                     for (int i = 0; i < 50 && !File.Exists(log); i++)
                         System.Threading.Thread.Sleep(100);
                     System.Threading.Thread.Sleep(200);
@@ -42,7 +42,7 @@ namespace ElvoFen.Tests
 
             using (frmElvoFen window = Ui.WindowWithItems("A"))
             {
-                Assert.False(Ui.Get<ToolStripMenuItem>(window, "tsmiTalsatecIdeas").Enabled);
+                Assert.False(Ui.Get<ToolStripButton>(window, "tsbTalsatecIdeas").Enabled);
                 window.Close();
             }
         }
