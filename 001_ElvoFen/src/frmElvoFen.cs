@@ -445,8 +445,8 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Puts the table's rows in the collection's order and renames the audio notes to their
-        /// items' positions, by way of temporary names so that no note overwrites another.
+        /// Puts the table's rows in the collection's order and renames the audio notes that are not
+        /// at their items' positions, by way of temporary names so that no note overwrites another.
         /// </summary>
         private void ArrangeItems()
         {
@@ -460,9 +460,10 @@ namespace ElvoFen
 
             try
             {
-                foreach (CaptureItem item in mCapturedCollection)
+                for (int i = 0; i < mCapturedCollection.Count; i++)
                 {
-                    if (item.HasCurrentAudioNote && File.Exists(item.ItemData.AudioNote))
+                    CaptureItem item = mCapturedCollection[i];
+                    if (item.HasCurrentAudioNote && File.Exists(item.ItemData.AudioNote) && item.ItemData.AudioNote != mTempDir + i + ".wav")
                     {
                         string moving = mTempDir + "Moving-" + Guid.NewGuid().ToString("N") + ".wav";
                         File.Move(item.ItemData.AudioNote, moving);
@@ -472,7 +473,7 @@ namespace ElvoFen
                 for (int i = 0; i < mCapturedCollection.Count; i++)
                 {
                     CaptureItem item = mCapturedCollection[i];
-                    if (item.HasCurrentAudioNote && File.Exists(item.ItemData.AudioNote))
+                    if (item.HasCurrentAudioNote && File.Exists(item.ItemData.AudioNote) && item.ItemData.AudioNote != mTempDir + i + ".wav")
                     {
                         File.Move(item.ItemData.AudioNote, mTempDir + i + ".wav");
                         item.ItemData.AudioNote = mTempDir + i + ".wav";
