@@ -1217,8 +1217,9 @@ namespace ElvoFen
             this.tsmiCaptureHighlights = new ToolStripMenuItem("Capture Word highlights", null, (s, e) => CaptureHighlights());
             this.tsmiCaptureArea = new ToolStripMenuItem("Capture area", null, (s, e) => CaptureArea());
             this.tsmiCaptureDesktop = new ToolStripMenuItem("Capture desktop", null, (s, e) => CaptureDesktop());
-            this.tsbCapture = new ToolStripSplitButton("Capture text", null, this.tsmiCaptureText, this.tsmiCaptureHighlights,
-                this.tsmiCaptureArea, this.tsmiCaptureDesktop);
+            this.tsbCapture = new ToolStripSplitButton("Capture text");
+            this.tsbCapture.DropDownItems.AddRange(new ToolStripItem[] { this.tsmiCaptureText, this.tsmiCaptureHighlights,
+                this.tsmiCaptureArea, this.tsmiCaptureDesktop });
             this.tsbCapture.Name = "tsbCapture";
             this.tsbCapture.ButtonClick += (s, e) => CaptureText();
 
