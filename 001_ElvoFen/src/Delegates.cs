@@ -78,7 +78,6 @@ namespace ElvoFen
     {
         public const int Internet = 0;
         public const int File = 1;
-        public const int Desktop = 2;
     }
 
     #endregion

@@ -258,8 +258,7 @@ namespace ElvoFen
                 System.Collections.Generic.List<C_CaptureItemData> highlights = mCapture.CaptureHighlightedText();
                 if (highlights == null)
                 {
-                    MessageBox.Show(mI18N["Error. Cannot find program:"] + " " + mI18N["Microsoft Word"], "ElvoFen",
-                        MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    ShowProgramMissing(mI18N["Microsoft Word"]);
                     return;
                 }
                 foreach (C_CaptureItemData data in highlights)
@@ -600,8 +599,7 @@ namespace ElvoFen
         {
             if (!mCapture.WordIsInstalled())
             {
-                MessageBox.Show(mI18N["Error. Cannot find program:"] + " " + mI18N["Microsoft Word"], "ElvoFen",
-                    MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                ShowProgramMissing(mI18N["Microsoft Word"]);
                 return;
             }
             mExport.InsertItemInWord((CaptureItem)sender, mTempDir, mExportHeadings, mExportContents, mExportBibliography);
@@ -611,11 +609,18 @@ namespace ElvoFen
         {
             if (!mCapture.PowerPointIsInstalled())
             {
-                MessageBox.Show(mI18N["Error. Cannot find program:"] + " " + mI18N["Microsoft PowerPoint"], "ElvoFen",
-                    MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                ShowProgramMissing(mI18N["Microsoft PowerPoint"]);
                 return;
             }
             mExport.InsertItemInPowerPoint((CaptureItem)sender, mTempDir, mExportHeadings);
+        }
+
+        /// <summary>
+        /// The message C_Export shows when Word or PowerPoint can't be reached.
+        /// </summary>
+        private void ShowProgramMissing(string program)
+        {
+            MessageBox.Show(mI18N["Error. Cannot find program:"] + " " + program, "ElvoFen", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
 
         #endregion
