@@ -758,52 +758,42 @@ namespace ElvoFen
 
         public void Undo()
         {
-            try
-            {
-                if (!mUndoRedo.CanUndo)
-                    return;
-                C_Command command = mUndoRedo.Undo();
-                switch (command.Name)
-                {
-                    case "Indent":
-                        mCapturedCollection[command.Index].Outdent_Click(this, null, false, command.Index);
-                        break;
-                    case "Outdent":
-                        mCapturedCollection[command.Index].Indent_Click(this, null, false, command.Index);
-                        break;
-                    case "Typing":
-                        SwapText(command);
-                        break;
-                    case "Delete":
-                        RestoreItem(command);
-                        break;
-                }
-            }
-            catch
-            {
-            }
+            if (mUndoRedo.CanUndo)
+                Replay(mUndoRedo.Undo(), true);
         }
 
         public void Redo()
         {
+            if (mUndoRedo.CanRedo)
+                Replay(mUndoRedo.Redo(), false);
+        }
+
+        /// <summary>
+        /// Carries out a recorded command backwards (undoing) or forwards again: an indent undone
+        /// is an outdent, typing swaps the texts either way, and a delete undone restores the item.
+        /// </summary>
+        private void Replay(C_Command command, bool undoing)
+        {
             try
             {
-                if (!mUndoRedo.CanRedo)
-                    return;
-                C_Command command = mUndoRedo.Redo();
                 switch (command.Name)
                 {
                     case "Indent":
-                        mCapturedCollection[command.Index].Indent_Click(this, null, false, command.Index);
-                        break;
                     case "Outdent":
-                        mCapturedCollection[command.Index].Outdent_Click(this, null, false, command.Index);
+                        CaptureItem item = mCapturedCollection[command.Index];
+                        if ((command.Name == "Indent") != undoing)
+                            item.Indent_Click(this, null, false, command.Index);
+                        else
+                            item.Outdent_Click(this, null, false, command.Index);
                         break;
                     case "Typing":
                         SwapText(command);
                         break;
                     case "Delete":
-                        RemoveItem(command.Index);
+                        if (undoing)
+                            RestoreItem(command);
+                        else
+                            RemoveItem(command.Index);
                         break;
                 }
             }
