@@ -83,10 +83,12 @@ namespace Talsatec.Internationalisation
             if (mLocale.Contains("-"))
             {
                 string[] split = mLocale.Split(new char[] { '-' });
-                // Unlike the indexer, this has no default-language branch. An unloaded language
-                // gives index -1 and the list throws, while an unknown country still falls back
-                // inside Language's indexer.
-                country = mLanguages[mLanguages.IndexOf(split[0])][split[1]];
+                // Like the indexer, an unloaded language is checked in the default language's
+                // default country, while an unknown country falls back inside Language's indexer.
+                if (mLanguages.Contains(split[0]))
+                    country = mLanguages[mLanguages.IndexOf(split[0])][split[1]];
+                else
+                    country = mLanguages[mLanguages.IndexOf(mDefaultLanguage)].DefaultCountry;
             }
             else
                 country = mLanguages[mLanguages.IndexOf(mLocale)].DefaultCountry;

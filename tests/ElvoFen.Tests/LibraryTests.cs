@@ -47,8 +47,10 @@ namespace ElvoFen.Tests
             Assert.False(Load(layout, "en-US").HasLanguage("fr"));
             Assert.True(Load(layout, "en-GB").Contains("lblName"));
 
-            // A language the file lacks takes the default language once Apply has run.
+            // A language the file lacks is checked against the default language, and takes it
+            // once Apply has run.
             I18N french = Load(layout, "fr-FR");
+            Assert.True(french.Contains("Colour"));
             Label label = new Label { Name = "lblName" };
             Panel panel = new Panel();
             panel.Controls.Add(label);
