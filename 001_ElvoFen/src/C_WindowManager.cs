@@ -2,8 +2,8 @@
  * Tracks which top-level window has focus by polling from a thread started in the constructor,
  * keeping the current foreground window and the one before it. CheckCurrentWindow runs on that
  * thread and writes the handle fields that the properties and title methods read from the caller's
- * thread, with no locking. StopTracking ends the loop within one polling interval, while Dispose
- * only clears the handles and leaves the thread running.
+ * thread, with no locking. StopTracking ends the loop within one polling interval, and Dispose
+ * ends it too and clears the handles.
  */
 using System.Runtime.InteropServices;
 
@@ -32,9 +32,9 @@ namespace ElvoFen
 
         private Thread mTrackWindows = null;
         /// <summary>
-        /// Set by StopTracking and read by the polling loop. Once true it is never reset, and
-        /// StartTracking runs only from the constructor, so tracking cannot restart on the same
-        /// instance.
+        /// Set by StopTracking or Dispose and read by the polling loop. Once true it is never
+        /// reset, and StartTracking runs only from the constructor, so tracking cannot restart on
+        /// the same instance.
         /// </summary>
         private bool mKillThread = false;
 
@@ -95,10 +95,11 @@ namespace ElvoFen
                 {
                     // Only windows with a non-empty caption are recorded. For example, when focus
                     // moves from A to B, last becomes A and current becomes B; if an untitled
-                    // window then takes focus, both stay unchanged.
-                    if (GetWindowTitle(GetForegroundWindow()) != null)
+                    // window then takes focus, both stay unchanged. The window whose caption is
+                    // checked is the one recorded.
+                    mFGWindowHandle = GetForegroundWindow();
+                    if (GetWindowTitle(mFGWindowHandle) != null)
                     {
-                        mFGWindowHandle = GetForegroundWindow();
                         if (mFGWindowHandle != mCurrentWindowHandle)
                         {
                             mLastWindowHandle = mCurrentWindowHandle;
@@ -152,6 +153,7 @@ namespace ElvoFen
         {
             try
             {
+                mKillThread = true;
                 mCurrentWindowHandle = System.IntPtr.Zero;
                 mFGWindowHandle = System.IntPtr.Zero;
                 mLastWindowHandle = System.IntPtr.Zero; ;

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -29,6 +30,12 @@ namespace ElvoFen.Tests
                 Assert.Contains("quick brown", frmElvoFen.GetLastText());
                 window.Close();
             }
+
+            // A tracker that is disposed without StopTracking ends its polling thread too.
+            C_WindowManager tracker = new C_WindowManager();
+            Thread polling = Ui.Get<Thread>(tracker, "mTrackWindows");
+            tracker.Dispose();
+            Assert.True(polling.Join(1000));
         }
     
         [Fact]
