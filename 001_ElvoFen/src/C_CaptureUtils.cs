@@ -258,11 +258,13 @@ namespace ElvoFen
                 // The fragment is wrapped in a minimal \rtf1 document so that the RichTextBox
                 // accepts it, and the trailing \par closes it as a paragraph.
                 string rtfDoc = @"{\rtf1\ansi " + rtfstring + @" \par}";
-                RichTextBox rt = new RichTextBox();
-                rt.Rtf = rtfDoc;
-                // Text returns the parsed content with control words and formatting dropped.
-                string text = rt.Text;
-                return text;
+                using (RichTextBox rt = new RichTextBox())
+                {
+                    rt.Rtf = rtfDoc;
+                    // Text returns the parsed content with control words and formatting dropped.
+                    string text = rt.Text;
+                    return text;
+                }
             }
             catch
             {
@@ -297,17 +299,17 @@ namespace ElvoFen
 		/// <returns></returns>
 		public static bool FileIsImage(string filePath)
 		{
-			// Path.GetExtension keeps the dot and the case, so only lowercase .jpg, .jpe, .bmp,
-			// .gif and .png pass; ".JPG" and ".jpeg" return false. A null path yields a null
-			// extension, whose Equals call throws and is caught as false.
+			// Path.GetExtension keeps the dot, and the case is ignored, so .jpg, .jpeg, .jpe, .bmp,
+			// .gif and .png pass in any case. A null path yields a null extension, whose
+			// ToLowerInvariant call throws and is caught as false.
 			try
 			{
 				//Get file extension
-                string fileExtension = Path.GetExtension(filePath);
+                string fileExtension = Path.GetExtension(filePath).ToLowerInvariant();
 
                 //Check the extension
-                if (fileExtension.Equals(".jpg") || fileExtension.Equals(".jpe") || fileExtension.Equals(".bmp") ||
-                    fileExtension.Equals(".gif") || fileExtension.Equals(".png"))
+                if (fileExtension.Equals(".jpg") || fileExtension.Equals(".jpeg") || fileExtension.Equals(".jpe") ||
+                    fileExtension.Equals(".bmp") || fileExtension.Equals(".gif") || fileExtension.Equals(".png"))
                     return true;
 
                 return false;
@@ -325,12 +327,12 @@ namespace ElvoFen
 		/// <returns></returns>
 		public static bool FileIsAudio(string filePath)
 		{
-			// Only a lowercase ".wav" extension counts; any other extension, a null path or an
+			// Only a ".wav" extension, in any case, counts; any other extension, a null path or an
 			// invalid path returns false.
 			try
 			{
 				//Get file extension
-				string fileExtension = Path.GetExtension(filePath);
+				string fileExtension = Path.GetExtension(filePath).ToLowerInvariant();
 
 				//Check the extension
                 if (fileExtension.Equals(".wav"))

@@ -71,7 +71,7 @@ namespace ElvoFen
         /// <summary>
         /// Type and path of the last dropped file. CaptureItem_DragDrop sets them and
         /// tmrDragUpdate_Tick consumes them a tick later; they keep their earlier values when the
-        /// dropped path does not exist or is a video.
+        /// dropped path does not exist or is a video, and the timer is then not started.
         /// </summary>
         private DroppedItemType mItemType;
 
@@ -1634,11 +1634,12 @@ namespace ElvoFen
                     case DroppedItemType.Image:
                         try
                         {
-                            // The image is put on the clipboard and pasted inside the using block,
-                            // and the file is released only after both steps.
+                            // A copy of the image is put on the clipboard and pasted inside the
+                            // using block, and the file is released only after both steps; the
+                            // clipboard keeps its copy, which stays whole after the release.
                             using (Image droppedImage = Image.FromFile(itemPath))
                             {
-                                Clipboard.SetImage(droppedImage);
+                                Clipboard.SetImage(new Bitmap(droppedImage));
                                 TextArea.Paste();
                             }
                         }
@@ -1676,8 +1677,8 @@ namespace ElvoFen
                     
                     // Do nothing, this should have been caught many previous instances before finally arriving at this block. 
                     case DroppedItemType.CCP:
-                        // CaptureItem_DragDrop hands project files to OpenProject without setting
-                        // mItemType, so this case is not reached from there.
+                        // CaptureItem_DragDrop hands project files to OpenProject and sets this
+                        // type, so the timer inserts nothing for them.
                         break;
 
                     #endregion
@@ -1824,9 +1825,9 @@ namespace ElvoFen
                 return;
             }
 
-            // Only the first file is checked, and the extension test is case-sensitive, so '.WAV'
-            // does not match.
-            if (Path.GetExtension(x[0].ToString()).Equals(".wav"))
+            // Only the first file is checked, and the extension test ignores case, so '.WAV'
+            // matches too.
+            if (Path.GetExtension(x[0].ToString()).Equals(".wav", StringComparison.OrdinalIgnoreCase))
             {
                 if (!mAudioDroppedSent)
                 {
@@ -1876,18 +1877,19 @@ namespace ElvoFen
                 if (x != null)
                 {
                     // Only the first file of a multi-file drop is considered, and extensions are
-                    // compared case-sensitively. A path that does not exist skips the switch and
-                    // leaves mItemType and mItemPath from the previous drop.
-                    var ext = Path.GetExtension(x[0].ToString());
+                    // compared in lower case. A path that does not exist skips the switch, and the
+                    // timer below is not started for it.
+                    var ext = Path.GetExtension(x[0].ToString()).ToLowerInvariant();
 
                     if (File.Exists(x[0]))
                     {
                         switch (ext)
                         {
                             #region Handle Potential Other CCPs
-                            // A project file is handed to the parent at once and sets neither
-                            // mItemType nor mItemPath.
+                            // A project file is handed to the parent at once; its type makes the
+                            // timer insert nothing.
                             case ".ccp":
+                                mItemType = DroppedItemType.CCP;
                                 if (OpenProject != null)
                                 {
                                     OpenProject(x[0].ToString().Trim());
@@ -1904,6 +1906,7 @@ namespace ElvoFen
 
                             #region Handle Image
                             case ".jpg":
+                            case ".jpeg":
                                 mItemType = DroppedItemType.Image;
                                 mItemPath = x[0].ToString().Trim();
                                 break;
@@ -2024,10 +2027,11 @@ namespace ElvoFen
                                 }
 
                                 // The using block disposes the image before the delete below,
-                                // releasing the lock Image.FromFile keeps on the file.
+                                // releasing the lock Image.FromFile keeps on the file; the
+                                // clipboard keeps a copy of its own.
                                 using (Image droppedImageFromURL = Image.FromFile(savePath))
                                 {
-                                    Clipboard.SetImage(droppedImageFromURL);
+                                    Clipboard.SetImage(new Bitmap(droppedImageFromURL));
                                     TextArea.Paste();
                                 }
 
@@ -2045,6 +2049,8 @@ namespace ElvoFen
                             }
                             catch
                             {
+                                // A failed download or paste leaves no wait cursor behind.
+                                this.Cursor = Cursors.Default;
                             }
                         }
                         else              
@@ -2074,11 +2080,11 @@ namespace ElvoFen
 
                 #endregion
                 
-                // File drops, videos excepted, are inserted one tick of the 50 ms timer later,
-                // after the drop has completed; links never start the timer.
+                // File drops, videos and missing paths excepted, are inserted one tick of the 50 ms
+                // timer later, after the drop has completed; links never start the timer.
                 if (!allowChange)
                 {
-                    if (x != null)
+                    if (x != null && File.Exists(x[0]))
                     {
                         tmrDragUpdate.Enabled = true;
                     }

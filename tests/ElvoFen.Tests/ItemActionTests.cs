@@ -88,31 +88,55 @@ namespace ElvoFen.Tests
             }
         }
 
+        private static void Drop(CaptureItem item, string file)
+        {
+            var data = new System.Windows.Forms.DataObject(DataFormats.FileDrop, new[] { file });
+            Ui.Call(item, "CaptureItem_DragDrop", item, new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy));
+            Ui.Pump(20);
+        }
+
         [Fact]
         public void DroppedFilesLandInTheItem()
         {
             string text = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            string picture = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".PNG");
             string wav = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+            string notAProject = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ccp");
             File.WriteAllText(text, "dropped words");
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(4, 4))
+                bitmap.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
             File.WriteAllBytes(wav, new byte[] { 82, 73, 70, 70 });
+            File.WriteAllText(notAProject, "not a project");
+            Assert.True(C_CaptureUtils.FileIsImage("http://example.org/photo.JPEG"));
             using (frmElvoFen window = Ui.WindowWithItems("A", "B"))
             {
                 CaptureItem item = Ui.Items(window)[1];
-                foreach (string file in new[] { text, wav })
-                {
-                    var data = new System.Windows.Forms.DataObject(DataFormats.FileDrop, new[] { file });
-                    Ui.Call(item, "CaptureItem_DragDrop", item, new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy));
-                    Ui.Pump(20);
-                    if (file == text)
-                        Assert.Contains("dropped words", item.GetTextArea().Text);
-                }
+                Drop(item, text);
+                Assert.Contains("dropped words", item.GetTextArea().Text);
+
+                // An image whose extension is in capitals is pasted as an image.
+                Clipboard.Clear();
+                Drop(item, picture);
+                Assert.True(Clipboard.ContainsImage());
+                Assert.False(item.HasCurrentImage);
+
+                Drop(item, wav);
                 Assert.True(item.HasCurrentAudioNote);
                 Assert.Equal(File.ReadAllBytes(wav), File.ReadAllBytes(item.ItemData.AudioNote));
                 Assert.EndsWith("1.wav", item.ItemData.AudioNote);
+
+                // A missing file, or a .ccp that is no project, brings back no earlier drop.
+                Ui.Click(item, "tsMDeleteAudio");
+                foreach (string file in new[] { text + ".missing", notAProject })
+                {
+                    Ui.Items(window).Changed = false;
+                    Drop(item, file);
+                    Assert.False(item.HasCurrentAudioNote);
+                }
                 window.Close();
             }
-            File.Delete(text);
-            File.Delete(wav);
+            foreach (string file in new[] { text, picture, wav, notAProject })
+                File.Delete(file);
         }
     }
 }
