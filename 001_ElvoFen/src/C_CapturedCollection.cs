@@ -195,16 +195,17 @@ namespace ElvoFen
         /// <param name="text"></param>
         public void ExtractAttributes(CaptureItem cItem, string text)
         {
-            // This fills the title, highlight flag and image RTF from a saved file. Any missing
-            // marker makes an IndexOf return -1 and a Substring throw. The exception is swallowed,
-            // keeping whatever was assigned before it.
+            // This fills the title, highlight flag and image RTF from a saved file. A title needs
+            // the colour table and the highlight marker; any other missing marker makes an IndexOf
+            // return -1 and a Substring throw. The exception is swallowed, keeping whatever was
+            // assigned before it.
             try
             {
                 /*
                  * 1. Extract Title
                  */
                 if (text.Contains(@"colortbl") && text.Contains("red") && text.Contains("blue") &&
-                    text.Contains("green"))
+                    text.Contains("green") && text.Contains("highlight0"))
                 {
                     //Extract the title
                     int startPosRTF = 0;
@@ -222,11 +223,11 @@ namespace ElvoFen
                     int highlightStart = text.IndexOf("highlight0") + 10;
                     // The title becomes the colour table, a "{\highlight1   } " group and the text
                     // from just after "highlight0" up to the first "(", so "highlight0 My note ("
-                    // contributes " My note ". bracketPos is the first "(" anywhere in the file,
-                    // so it has to come after the marker or Substring throws.
-                    int bracketPos = text.IndexOf("(");
-                    cItem.ItemData.IsHighlighted = true;
+                    // contributes " My note ". bracketPos is the first "(" after the marker, and
+                    // the item is flagged only once its title is taken.
+                    int bracketPos = text.IndexOf("(", highlightStart);
                     cItem.ItemData.Title = rtfBegin + "{\\highlight1   } " + text.Substring(highlightStart, bracketPos - highlightStart);
+                    cItem.ItemData.IsHighlighted = true;
                 }
 
                 /*
@@ -263,14 +264,14 @@ namespace ElvoFen
         {
             // New captures are only wrapped, listed and shown. Items with LoadedItem set also have
             // their saved file loaded and parsed into DateTime, Title, Source and Text.
+            CaptureItem retItem = null;
             try
             {
                 string date = string.Empty;
-                CaptureItem retItem = new CaptureItem(newItemData, mI18N, mIconListPopup, mIconListbtnMore, mUndoRedo,
-                                                      mExport, mDataObject);
+                retItem = new CaptureItem(newItemData, mI18N, mIconListPopup, mIconListbtnMore, mUndoRedo,
+                                          mExport, mDataObject);
                 // The item is listed and placed on the host form before parsing, so a later
-                // exception still leaves it in both. The catch then returns a second, unlisted
-                // item built from the same data.
+                // exception still leaves it in both. The catch then returns that same item.
                 List.Add(retItem);
 
                 mHostForm.Controls.Add(retItem);
@@ -326,14 +327,15 @@ namespace ElvoFen
 
                         if (dateStart >= 0)
                         {
-                            //Extract what should be the date
-                            dateStream = retItem.GetTextArea().Text.Substring(dateStart + 1, 11);
+                            //Extract what should be the date; a single-digit day brings the closing
+                            //bracket into the eleven characters, and it is trimmed off
+                            dateStream = retItem.GetTextArea().Text.Substring(dateStart + 1, 11).TrimEnd(')');
 
                             //Check the date format for an exact match
                             if (!VerifyDate(dateStream))
                             {
                                 dateStart = retItem.GetTextArea().Text.LastIndexOf('(');
-                                dateStream = retItem.GetTextArea().Text.Substring(dateStart + 1, 11);
+                                dateStream = retItem.GetTextArea().Text.Substring(dateStart + 1, 11).TrimEnd(')');
                                 VerifyDate(dateStream);
                             }
                         }
@@ -392,9 +394,11 @@ namespace ElvoFen
                     if (added)
                     {
                         //Get the position of the last Source:, as a person using ElvoFen may use that in their project, repeatedly calling that causes problems
-                        int sourcePos = retItem.GetTextArea().Text.LastIndexOf(mI18N.Contains("Source")
+                        //Either the translated or the English tag counts, as it does for added
+                        int sourcePos = Math.Max(retItem.GetTextArea().Text.LastIndexOf(mI18N.Contains("Source")
                                                                                    ? mI18N["Source:"]
-                                                                                   : "Source:");
+                                                                                   : "Source:"),
+                                                 retItem.GetTextArea().Text.LastIndexOf("Source:"));
                         retItem.ItemData.Source =
                             retItem.GetTextArea().Text.Substring(sourcePos,
                                                                  retItem.GetTextArea().Text.Length - sourcePos);
@@ -468,10 +472,10 @@ namespace ElvoFen
             }
             catch (Exception e)
             {
-                // Failures are only written to the console, and the item returned below is not
-                // listed or placed on the form.
+                // Failures are only written to the console. An item already listed and placed on
+                // the form is returned; one that failed before that is built again unlisted.
                 Console.WriteLine("EXCEPTION: {0}", e.StackTrace + " : " + e.Message);
-                return
+                return retItem ??
                     new CaptureItem(newItemData, mI18N, mIconListPopup, mIconListbtnMore, mUndoRedo, mExport,
                                     mDataObject);
             }
@@ -537,12 +541,13 @@ namespace ElvoFen
                     if (AddLoadedItem != null && ci != null)
                         AddLoadedItem(ci, null, ci.ItemData.IsHighlighted, i, ci.Indented);
                 }
-                // A freshly loaded project counts as unchanged. The outer catch swallows errors
-                // such as a missing folder, and the method still returns true.
+                // A freshly loaded project counts as unchanged. Errors such as a missing folder
+                // land in the outer catch, which returns false.
                 mChanged = false;
             }
             catch
             {
+                return false;
             }
 
             return true;
@@ -561,7 +566,7 @@ namespace ElvoFen
         {
             // The save runs in this order: pick the path, rewrite config.ini and the numbered RTF
             // files in tempDir, zip them with the audio notes, then replace the file at savePath
-            // with the archive. Any exception outside the per-item loop returns false.
+            // with the archive. Any exception, a failing item included, returns false.
             try
             {
                 string fileName = string.Empty;
@@ -629,7 +634,8 @@ namespace ElvoFen
                         string rtfFilename = tempDir + List.IndexOf(ci) + ".rtf";
                         // Each item is saved under its current list position, so reordering or
                         // removing items renumbers the files, and an old file of that name is
-                        // deleted first. A failing item is skipped and the save goes on.
+                        // deleted first. A failing item ends the save before the project file is
+                        // touched.
                         if (File.Exists(rtfFilename))
                             File.Delete(rtfFilename);
 
@@ -638,6 +644,7 @@ namespace ElvoFen
                     }
                     catch
                     {
+                        return false;
                     }
                 }
 

@@ -583,12 +583,12 @@ namespace ElvoFen
         {
             try
             {
-                // SaveFile given only a path writes RTF; an invalid path or an IO error is
-                // swallowed, so no file appears and the caller is not told.
+                // SaveFile given only a path writes RTF; an invalid path or an IO error is passed
+                // on, so the caller knows the file was not written.
                 TextArea.SaveFile(filename);
             }
             catch (Exception e1){
-
+                throw;
             }
         }
 

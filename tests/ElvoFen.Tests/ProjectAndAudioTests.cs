@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Ionic.Zip;
+using Talsatec.Internationalisation;
 using Xunit;
 
 namespace ElvoFen.Tests
@@ -17,6 +19,17 @@ namespace ElvoFen.Tests
             System.Threading.Thread.Sleep(milliseconds);
             Ui.Click(recording, "btnStop");
             return item.ItemData.AudioNote;
+        }
+
+        /// <summary>
+        /// Saves as the save dialog would: to the file, under the file's name.
+        /// </summary>
+        private static void SaveAs(frmElvoFen window, string path)
+        {
+            Ui.Items(window).SavePath = path;
+            typeof(frmElvoFen).GetField("mProjectName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(window, Path.GetFileNameWithoutExtension(path));
+            Assert.True(window.SaveProject(false));
         }
 
         [Fact]
@@ -50,11 +63,7 @@ namespace ElvoFen.Tests
                 Ui.Click(items[1], "tsMIndent");
                 Record(window, items[2], 300);
                 Ui.Click(items[2], "tsMToTop");
-                // What the save dialog gives: the file and the project's new name.
-                items.SavePath = path;
-                typeof(frmElvoFen).GetField("mProjectName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .SetValue(window, Path.GetFileNameWithoutExtension(path));
-                Assert.True(window.SaveProject(false));
+                SaveAs(window, path);
                 window.Close();
             }
             using (ZipFile zip = ZipFile.Read(path))
@@ -76,6 +85,64 @@ namespace ElvoFen.Tests
                 window.Close();
             }
             File.Delete(path);
+        }
+
+        [Fact]
+        public void ReopenedItemsKeepTitleAndDateAndAFailedSaveKeepsTheFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ccp");
+            using (frmElvoFen window = new frmElvoFen(""))
+            {
+                window.Show();
+                // Captured on a single-digit day, with a bracket further down the text.
+                Ui.Call(window, "AddItem", new C_CaptureItemData("A", "see (below)", new DateTime(2014, 3, 5), "src"), "");
+                // An item whose text was cut down to a word and an unfinished bracket.
+                CaptureItem cut = (CaptureItem)Ui.Call(window, "AddItem", new C_CaptureItemData("B", "b", DateTime.Now, "src"), "");
+                cut.GetTextArea().Text = "Idea (see";
+                SaveAs(window, path);
+
+                // Once the temp folder has gone, a save fails and leaves the saved project alone.
+                Directory.Delete(Ui.Get<string>(window, "mTempDir"), true);
+                Assert.False(window.SaveProject(false));
+                Assert.True(File.Exists(path));
+                window.Close();
+            }
+            using (frmElvoFen window = new frmElvoFen(path))
+            {
+                window.Show();
+                Ui.Pump();
+                C_CapturedCollection items = Ui.Items(window);
+                Assert.Equal("A", items[0].ItemData.Title);
+                Assert.Equal(new DateTime(2014, 3, 5), items[0].ItemData.DateTime);
+                Assert.Equal(2, items.Count);
+                Assert.All(items.Cast<CaptureItem>(), i => Assert.Same(Ui.Get<C_TableLayoutPanel>(window, "tblItems"), i.Parent));
+                Assert.Contains("Idea (see", items[1].GetTextArea().Text);
+                window.Close();
+            }
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void TranslatedWindowReadsAnItemSavedInEnglish()
+        {
+            // The program's texts with a German copy whose source tag is translated.
+            string xml = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ElvoFen.lang.xml"));
+            int start = xml.IndexOf("<language ");
+            string german = xml.Substring(start, xml.IndexOf("</language>") + 11 - start)
+                .Replace("\"en\" defaultcountry=\"GB\"", "\"de\" defaultcountry=\"DE\"").Replace("\"GB\"", "\"DE\"").Replace(">Source:<", ">Quelle:<");
+            I18N i18n = new I18N(new MemoryStream(Encoding.UTF8.GetBytes(xml.Replace("</internationalisation>", german + "</internationalisation>"))), "de-DE");
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".rtf");
+            File.WriteAllText(file, @"{\rtf1\ansi{\b A (12 Mar 2014)}\par body\par\par{\b Source: } src}");
+            using (Form host = new Form())
+            {
+                C_CapturedCollection items = new C_CapturedCollection(host, i18n, new C_UndoRedo(), null, new ImageList(), new ImageList(),
+                    Path.GetTempPath(), new DataObject());
+                CaptureItem item = items.AddNewItem(new C_CaptureItemData { LoadedItem = true }, file);
+                Assert.Same(items[0], item);
+                Assert.Equal("A", item.ItemData.Title);
+                Assert.StartsWith("Source:", item.ItemData.Source);
+            }
+            File.Delete(file);
         }
     }
 }
