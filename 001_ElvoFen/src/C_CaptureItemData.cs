@@ -88,6 +88,7 @@ namespace ElvoFen
             mDate = inDateTime;
             dataToRTF = this.ToRTF;
             mHighlightColour = inHighlight;
+            mAudioPath = audioPath;
         }
 
         public C_CaptureItemData(string inTitle, string inText, string inSource = "", 
@@ -146,7 +147,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Reads the picture again from mImgPath, encodes it as BMP in memory and embeds the bytes
+        /// Reads the picture again from mImgPath, encodes it as PNG in memory and embeds the bytes
         /// as hex in an RTF picture group sized from ItemImage. It returns an empty string when no
         /// bitmap is held or when any step throws, such as for a missing file.
         /// </summary>
@@ -160,10 +161,10 @@ namespace ElvoFen
                 using (var img = Image.FromFile(mImgPath))
                 {
                     
-                    // The hex text is the whole BMP byte stream, two digits per byte; for example,
+                    // The hex text is the whole PNG byte stream, two digits per byte; for example,
                     // bytes 0x0A and 0xFF come out of BitConverter as 0A-FF, and removing the dash
                     // leaves 0AFF.
-                    img.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                    img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
 
                 }
                 
@@ -182,7 +183,7 @@ namespace ElvoFen
                 {
                     retVal =
                         "{\\rtf1\\ansi\\ansicpg1252\\deff0\\deflang2057{\\fonttbl{\\f0\\fnil\\fcharset0 Microsoft Sans Serif;}}" +
-                        "\\viewkind4\\uc1\\pard\\f0\\fs17{\\pict\\wmetafile8\\picw" + this.ItemImage.Width + "\\pich" + this.ItemImage.Height + "\\picwgoal700\\pichgoal700 " +
+                        "\\viewkind4\\uc1\\pard\\f0\\fs17{\\pict\\pngblip\\picw" + this.ItemImage.Width + "\\pich" + this.ItemImage.Height + "\\picwgoal700\\pichgoal700 " +
                         rtfHex + "}\\par}";
                 }
 
@@ -223,7 +224,7 @@ namespace ElvoFen
             get
             {
                 string retVal=string.Empty;
-                retVal = "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20{\\b " + mText + "\\par{\\b Source: } " +
+                retVal = "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20 " + mText + "\\par{\\b Source: } " +
                         mSource + "}";
                 return retVal;
             }
@@ -246,7 +247,7 @@ namespace ElvoFen
         {
             string retVal = string.Empty;
             retVal = mTitle + " (" + mDate.ToShortDateString() + ")" +
-                     "\r\n" + mText + ")" + "\r\nSource: " + mSource;
+                     "\r\n" + mText + "\r\nSource: " + mSource;
             return retVal;
         }
 
