@@ -376,14 +376,20 @@ namespace ElvoFen
                 // cancelled.
                 if (SendPicture != null && !cancelling)
                 {
-                    // Each of these two lines takes its own screen grab and crop, so the preview
+                    // Each of these two steps takes its own screen grab and crop, so the preview
                     // in picRectangle and the image sent to handlers come from separate captures.
                     // CaptureScreen also sets picRectangle.Image itself, and the crop then
-                    // replaces it.
-                    picRectangle.Image = CropImage(CaptureScreen(capturingMouse), cropRectangle);
+                    // replaces it. A grab is released once cropped, unless a failed crop returned
+                    // the grab itself; the handlers are done with theirs when SendPicture returns.
+                    Image grab = CaptureScreen(capturingMouse);
+                    picRectangle.Image = CropImage(grab, cropRectangle);
+                    if (picRectangle.Image != grab)
+                        grab.Dispose();
 
                     //Add picture to imglist
-                    SendPicture(CropImage(CaptureScreen(capturingMouse), cropRectangle), imgIndex, true);
+                    grab = CaptureScreen(capturingMouse);
+                    SendPicture(CropImage(grab, cropRectangle), imgIndex, true);
+                    grab.Dispose();
                 }
                 // The parent is shown before the overlay hides, whether the gesture was cancelled
                 // or sent.
