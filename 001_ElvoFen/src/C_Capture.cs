@@ -143,8 +143,8 @@ namespace ElvoFen
         private string wordDoc = "Word: ";
 
         /// <summary>
-        /// Backs the Text property; Dispose sets it to null, after which Text returns null rather
-        /// than an empty string.
+        /// Backs the Text property and holds the text of the last successful CaptureSelectedText;
+        /// Dispose sets it to null, after which Text returns null rather than an empty string.
         /// </summary>
         private string mCapturedText = string.Empty;
         private string mlastGot = string.Empty;
@@ -306,6 +306,7 @@ namespace ElvoFen
                     // and the address are packed into one item.
                     retVal = new C_CaptureItemData(source, text, cr, url, Word.WdColorIndex.wdAuto, "");
                     retVal.SourceType = CurrentSourceType;
+                    mCapturedText = text;
                     return retVal;
                 }
                 else
@@ -1019,7 +1020,7 @@ namespace ElvoFen
                     mCurrentSourceType = 0;
                     return title.Replace(" - Windows Internet Explorer", string.Empty);
                 }
-                else if (title.Contains(" - Microsoft Word") || title.Contains(" - Word"))
+                else if (title.EndsWith(" - Microsoft Word") || title.EndsWith(" - Word"))
                 {
                     mCurrentSourceType = 1;
                     // Replace removes every occurrence of a suffix, not only the trailing one, so
@@ -1190,7 +1191,7 @@ namespace ElvoFen
             {
                 return GetURLFromWeb(BrowserType.GOOGLE_CHROME);
             }
-            else if (furthestRight.Contains("Word"))
+            else if (furthestRight.EndsWith("Word"))
             {
                 // The address is the full path of the active document in the running Word
                 // instance; CaptureSelectedText then doubles its backslashes.
@@ -1333,8 +1334,8 @@ namespace ElvoFen
         public void Dispose()
         {
             // Clears cached state and releases the COM references held for PowerPoint and then
-            // Word, all inside one try; an exception at any step, such as from a field that is
-            // still null, ends the clean-up at that point and is swallowed.
+            // Word, all inside one try; a field that is still null is passed over, and an
+            // exception at any step ends the clean-up at that point and is swallowed.
             try
             {
                 lstHighlightColours.Clear();
@@ -1342,13 +1343,17 @@ namespace ElvoFen
                 mCurrentListIndex = 0;
                 mlastGot = null;
 
-                Marshal.ReleaseComObject(mPPointApp);
-                Marshal.ReleaseComObject(mPPointPres);
+                if (mPPointApp != null)
+                    Marshal.ReleaseComObject(mPPointApp);
+                if (mPPointPres != null)
+                    Marshal.ReleaseComObject(mPPointPres);
                 mPPointVersion = 0;
 
 
-                Marshal.ReleaseComObject(mWordApp);
-                Marshal.ReleaseComObject(mWordDoc);
+                if (mWordApp != null)
+                    Marshal.ReleaseComObject(mWordApp);
+                if (mWordDoc != null)
+                    Marshal.ReleaseComObject(mWordDoc);
                 mWordVersion = 0;
                 wordDoc = null;
                 

@@ -4,7 +4,7 @@
  * CornflowerBlue. Buttons, split buttons and drop-down buttons get a White to Goldenrod fill when
  * hovered, with the colours reversed when pressed. Vertical separators are drawn as a pair of
  * coloured lines. Every brush is stored in the shared backgroundBrush field, which each paint
- * overwrites.
+ * overwrites; a brush that fills is released once it has filled.
  */
 using System;
 using System.Windows.Forms;
@@ -51,6 +51,7 @@ namespace ElvoFen
                     bgColour2, bgColour1, 90, true/*direction*/);
 
             e.Graphics.FillRectangle(backgroundBrush, e.AffectedBounds);
+            backgroundBrush.Dispose();
         }
     }
 
@@ -71,16 +72,17 @@ namespace ElvoFen
                 // Hover fills all but the rightmost 10 pixels and draws a dividing line there; for
                 // a 40-pixel item the fill covers x 0 to 29 and the line sits at x 30.
                 e.Graphics.FillRectangle(backgroundBrush, 0, 0, e.Item.Width - 10, e.Item.Height);
-                e.Graphics.DrawLine(new Pen(Color.CornflowerBlue), e.Item.Width - 10, 0, e.Item.Width - 10, e.Item.Height);
+                backgroundBrush.Dispose();
+                using (Pen dividerPen = new Pen(Color.CornflowerBlue))
+                    e.Graphics.DrawLine(dividerPen, e.Item.Width - 10, 0, e.Item.Width - 10, e.Item.Height);
 
             }
 
             try
             {
-              // Reads the strip's first item rather than e.Item and casts it to a split button; if
-              // that item is another type, the cast throws and this block is skipped. This branch
-              // only sets that item's BackColor to Gold.
-              if (((ToolStripSplitButton)e.ToolStrip.Items[0]).DropDownButtonSelected)
+              // Casts the rendered item to a split button; if it is another type, the cast throws
+              // and this block is skipped. This branch only sets that item's BackColor to Gold.
+              if (((ToolStripSplitButton)e.Item).DropDownButtonSelected)
               {
                 //outer 
                 backgroundBrush = new LinearGradientBrush(
@@ -88,7 +90,7 @@ namespace ElvoFen
 
                 ColorBlend cblend = new ColorBlend(2);
 
-                ((ToolStripSplitButton)e.ToolStrip.Items[0]).BackColor = Color.Gold;
+                ((ToolStripSplitButton)e.Item).BackColor = Color.Gold;
               }
             }
             catch
@@ -98,13 +100,14 @@ namespace ElvoFen
 
             try
             {
-              if (((ToolStripSplitButton)e.ToolStrip.Items[0]).ButtonPressed)
+              if (((ToolStripSplitButton)e.Item).ButtonPressed)
               {
                 //outer 
                 backgroundBrush = new LinearGradientBrush(
                 bounds, buttonColour1, buttonColour2, 270, true);
 
                 e.Graphics.FillRectangle(backgroundBrush, 0, 0, e.Item.Width, e.Item.Height);
+                backgroundBrush.Dispose();
               }
             }
             catch
@@ -120,7 +123,7 @@ namespace ElvoFen
                 bounds, buttonColour1, buttonColour2, 270, true);
 
                 e.Graphics.FillRectangle(backgroundBrush, 0, 0, e.Item.Width, e.Item.Height);
-
+                backgroundBrush.Dispose();
             }
         }
         catch
@@ -149,7 +152,7 @@ namespace ElvoFen
                 bounds, buttonColour1, buttonColour2, 90, true);
 
                 e.Graphics.FillRectangle(backgroundBrush, 0, 0, e.Item.Width, e.Item.Height);
-
+                backgroundBrush.Dispose();
             }
 
             if (e.Item.Pressed)
@@ -159,7 +162,7 @@ namespace ElvoFen
                 bounds, buttonColour1, buttonColour2, 270, true);
 
                 e.Graphics.FillRectangle(backgroundBrush, 0, 0, e.Item.Width, e.Item.Height);
-
+                backgroundBrush.Dispose();
             }
         }
         catch
@@ -185,7 +188,7 @@ namespace ElvoFen
           bounds, System.Drawing.Color.White, System.Drawing.Color.Goldenrod, 90, true);
 
           e.Graphics.FillRectangle(backgroundBrush, 0, 0, e.Item.Width, e.Item.Height);
-
+          backgroundBrush.Dispose();
         }
         backgroundBrush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.Control);
       

@@ -512,9 +512,12 @@ namespace ElvoFen
             try
             {
                 // The icon is loaded from the icons/Other folder under the start-up directory on
-                // every call; if the file is missing, the exception is swallowed and the previous
-                // image stays.
+                // every call and the one it replaces is released; if the file is missing, the
+                // exception is swallowed and the previous image stays.
+                Image previousImage = btnMore.Image;
                 btnMore.Image = HasCurrentAudioNote ? Image.FromFile(System.Windows.Forms.Application.StartupPath + "/icons/Other/moreaudio.ico") : Image.FromFile(System.Windows.Forms.Application.StartupPath + "/icons/Other/more.ico");
+                if (previousImage != null)
+                    previousImage.Dispose();
             }
             catch
             {
@@ -1430,7 +1433,7 @@ namespace ElvoFen
                     this.tsMIndent.Text = mI18N["Indent"];
                 }
 
-                if (this.mI18N.Contains("Indent"))
+                if (this.mI18N.Contains("Outdent"))
                 {
                     this.tsMOutdent.Text = mI18N["Outdent"];
                 }

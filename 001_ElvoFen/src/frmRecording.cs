@@ -39,11 +39,11 @@ namespace ElvoFen
 
             //check placement to make sure form doesn't appear off the edge of the screen
             //to the right edge of the screen
-            if (this.Left + this.Width > Screen.FromControl(this).Bounds.Width)
+            if (this.Left + this.Width > Screen.FromControl(this).Bounds.Right)
             {
-                // Keeps the right edge on screen by comparing with the screen width; for example,
-                // a 250-wide form at x 1800 on a 1920-wide screen moves to x 1670.
-                this.Left = Screen.FromControl(this).Bounds.Width - this.Width;
+                // Keeps the right edge on screen by comparing with the screen's right edge; for
+                // example, a 250-wide form at x 1800 on a 1920-wide screen moves to x 1670.
+                this.Left = Screen.FromControl(this).Bounds.Right - this.Width;
             }
 
             try
