@@ -123,7 +123,7 @@ namespace ElvoFen.Tests
         }
 
         [Fact]
-        public void TranslatedWindowReadsAnItemSavedInEnglish()
+        public void TranslatedInterfaceReadsAnItemSavedInEnglish()
         {
             // The program's texts with a German copy whose source tag is translated.
             string xml = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ElvoFen.lang.xml"));
