@@ -140,7 +140,7 @@ namespace ElvoFen
         /*******************************
          * Attributes
          * ****************************/
-        private string wordDoc = "Word: ";
+        private string wordSourcePrefix = "Word: ";
 
         /// <summary>
         /// Backs the Text property and holds the text of the last successful CaptureSelectedText;
@@ -196,7 +196,7 @@ namespace ElvoFen
         private I18N mI18N;
 
         private bool wordWasNewInstance = false; //keeps track of whether word was opened by ElvoFen
-        private bool ppWasNewIntance = false;//keeps track of Powerpoint was opened by ElvoFen
+        private bool ppWasNewInstance = false;//keeps track of Powerpoint was opened by ElvoFen
 
         /// <summary>
         /// Constructor that takes in the internationalisation object.
@@ -238,7 +238,7 @@ namespace ElvoFen
             string text = string.Empty;
             string url = string.Empty;
             // The timestamp is taken before the copy, so it records when the capture began.
-            DateTime cr = DateTime.Now;
+            DateTime captureTime = DateTime.Now;
             C_CaptureItemData retVal = null;
 
             try
@@ -299,12 +299,11 @@ namespace ElvoFen
                     // addresses without backslashes pass through unchanged.
                     if(url != null)
                     {
-                        string fix = url.Replace("\\", "\\\\");
-                        url = fix;
+                        url = url.Replace("\\", "\\\\");
                     }
                     // The source label, the raw clipboard text (which may be RTF), the start time
                     // and the address are packed into one item.
-                    retVal = new C_CaptureItemData(source, text, cr, url, Word.WdColorIndex.wdAuto, "");
+                    retVal = new C_CaptureItemData(source, text, captureTime, url, Word.WdColorIndex.wdAuto, "");
                     retVal.SourceType = CurrentSourceType;
                     mCapturedText = text;
                     return retVal;
@@ -334,10 +333,10 @@ namespace ElvoFen
             // into its own item while scanning.
             bool selected = false;
             List<C_CaptureItemData> retVal = new List<C_CaptureItemData>();
-            // Starts as the prefix held in wordDoc and gets the document name appended, for
+            // Starts as the prefix held in wordSourcePrefix and gets the document name appended, for
             // example "Word: " followed by "Notes.docx".
-            string source = wordDoc;
-            DateTime cr = DateTime.Now;
+            string source = wordSourcePrefix;
+            DateTime captureTime = DateTime.Now;
             string url = string.Empty;
             // wdByAuthor serves as a marker for no previous match: the flush test below skips it,
             // so the first highlight found never triggers a flush.
@@ -376,8 +375,7 @@ namespace ElvoFen
                     if (url != null)
                     {
                         // Same backslash doubling as in CaptureSelectedText.
-                        string fix = url.Replace("\\", "\\\\");
-                        url = fix;
+                        url = url.Replace("\\", "\\\\");
                     }
 
                     // Two range objects are fetched with the same bounds so that rgSelection keeps
@@ -444,79 +442,79 @@ namespace ElvoFen
                                         break;
                                     case Word.WdColorIndex.wdBlack:
 
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue0;}" + @"{\highlight1" + "    } " + source, strblack, cr, url, Word.WdColorIndex.wdAuto, 
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue0;}" + @"{\highlight1" + "    } " + source, strblack, captureTime, url, Word.WdColorIndex.wdAuto, 
                                             ""));
                                         strblack = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdBlue:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue255;}" + @"{\highlight1" + "    } " +  source, strblue, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue255;}" + @"{\highlight1" + "    } " +  source, strblue, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strblue = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdTurquoise:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue255;}" + @"{\highlight1" + "    } " + source, strturquoise, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue255;}" + @"{\highlight1" + "    } " + source, strturquoise, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strturquoise = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdBrightGreen:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue0;}" + @"{\highlight1" + "    } " + source, strbrightGreen, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue0;}" + @"{\highlight1" + "    } " + source, strbrightGreen, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strbrightGreen = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdPink:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue255;}" + @"{\highlight1" + "    } " + source, strpink, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue255;}" + @"{\highlight1" + "    } " + source, strpink, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strpink = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdRed:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue0;}" + @"{\highlight1" + "    } " + source, strred, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue0;}" + @"{\highlight1" + "    } " + source, strred, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strred = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdYellow:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green255\blue0;}" + @"{\highlight1" + "    } " + source, stryellow, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green255\blue0;}" + @"{\highlight1" + "    } " + source, stryellow, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         stryellow = string.Empty;
 
                                         break;
                                     case Word.WdColorIndex.wdDarkBlue:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue128;}" + @"{\highlight1" + "    } " + source, strdarkBlue, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue128;}" + @"{\highlight1" + "    } " + source, strdarkBlue, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strdarkBlue = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdTeal:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue128;}" + @"{\highlight1" + "    } " + source, strTeal, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue128;}" + @"{\highlight1" + "    } " + source, strTeal, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strTeal = string.Empty;
                                         break;
 
                                     case Word.WdColorIndex.wdGreen:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue0;}" + @"{\highlight1" + "    } " + source, strgreen, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue0;}" + @"{\highlight1" + "    } " + source, strgreen, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strgreen = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdViolet:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue128;}" + @"{\highlight1" + "    } " + source, strviolet, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue128;}" + @"{\highlight1" + "    } " + source, strviolet, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strviolet = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdDarkRed:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue0;}" + @"{\highlight1" + "    } " + source, strdarkRed, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue0;}" + @"{\highlight1" + "    } " + source, strdarkRed, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strdarkRed = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdDarkYellow:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue0;}" + @"{\highlight1" + "    } " + source, strdarkYellow, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue0;}" + @"{\highlight1" + "    } " + source, strdarkYellow, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strdarkYellow = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdGray50:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue128;}" + @"{\highlight1" + "    } " + source, strgray50, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue128;}" + @"{\highlight1" + "    } " + source, strgray50, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strgray50 = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdGray25:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red192\green192\blue192;}" + @"{\highlight1" + "    } " + source, strgray25, cr, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red192\green192\blue192;}" + @"{\highlight1" + "    } " + source, strgray25, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strgray25 = string.Empty;
                                         break;
@@ -623,92 +621,92 @@ namespace ElvoFen
                                 case Word.WdColorIndex.wdBlack:
                                     if (strblack.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue0;}" + @"{\highlight1" + "    } " + source, strblack, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue0;}" + @"{\highlight1" + "    } " + source, strblack, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdBlue:
                                     if (strblue.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue255;}" + @"{\highlight1" + "    } " + source, strblue, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue255;}" + @"{\highlight1" + "    } " + source, strblue, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdTurquoise:
                                     if (strturquoise.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue255;}" + @"{\highlight1" + "    } " + source, strturquoise, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue255;}" + @"{\highlight1" + "    } " + source, strturquoise, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdBrightGreen:
                                     if (strbrightGreen.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue0;}" + @"{\highlight1" + "    } " + source, strbrightGreen, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue0;}" + @"{\highlight1" + "    } " + source, strbrightGreen, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdPink:
                                     if (strpink.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue255;}" + @"{\highlight1" + "    } " + source, strpink, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue255;}" + @"{\highlight1" + "    } " + source, strpink, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdRed:
                                     if (strred.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue0;}" + @"{\highlight1" + "    } " + source, strred, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue0;}" + @"{\highlight1" + "    } " + source, strred, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdYellow:
                                     if (stryellow.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green255\blue0;}" + @"{\highlight1" + "    } " + source, stryellow, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green255\blue0;}" + @"{\highlight1" + "    } " + source, stryellow, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdDarkBlue:
                                     if (strdarkBlue.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue128;}" + @"{\highlight1" + "    } " + source, strdarkBlue, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue128;}" + @"{\highlight1" + "    } " + source, strdarkBlue, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdTeal:
                                     if (strTeal.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue128;}" + @"{\highlight1" + "    } " + source, strTeal, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue128;}" + @"{\highlight1" + "    } " + source, strTeal, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdGreen:
                                     if (strgreen.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue0;}" + @"{\highlight1" + "    } " + source, strgreen, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue0;}" + @"{\highlight1" + "    } " + source, strgreen, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdViolet:
                                     if (strviolet.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue128;}" + @"{\highlight1" + "    } " + source, strviolet, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue128;}" + @"{\highlight1" + "    } " + source, strviolet, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdDarkRed:
 
                                     if (strdarkRed.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue0;}" + @"{\highlight1" + "    } " + source, strdarkRed, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue0;}" + @"{\highlight1" + "    } " + source, strdarkRed, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdDarkYellow:
                                     if (strdarkYellow.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue0;}" + @"{\highlight1" + "    } " + source, strdarkYellow, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue0;}" + @"{\highlight1" + "    } " + source, strdarkYellow, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdGray50:
                                     if (strgray50.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue128;}" + @"{\highlight1" + "    } " + source, strgray50, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue128;}" + @"{\highlight1" + "    } " + source, strgray50, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdGray25:
                                     if (strgray25.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red192\green192\blue192;}" + @"{\highlight1" + "    } " + source, strgray25, cr, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red192\green192\blue192;}" + @"{\highlight1" + "    } " + source, strgray25, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 default:
@@ -781,8 +779,8 @@ namespace ElvoFen
                         object template = System.Reflection.Missing.Value;
                         object newTemplate = System.Reflection.Missing.Value;
                         object documentType = System.Reflection.Missing.Value;
-                        object visibile = System.Reflection.Missing.Value;
-                        var doc = appWord.Documents.Add(ref template, ref newTemplate, ref documentType, ref visibile);
+                        object visible = System.Reflection.Missing.Value;
+                        var doc = appWord.Documents.Add(ref template, ref newTemplate, ref documentType, ref visible);
 
                     }
                     catch (Exception)
@@ -1064,7 +1062,6 @@ namespace ElvoFen
                 if ((mlastGot != textOrFilename) || (mlastGot.Length <= 0))
                 {
                     mCurrentListIndex++;
-                    int newPosi = mCurrentListIndex;
                     switch (typeIndex)
                     {
                         case ContentType.CT_RichTextFile:
@@ -1132,15 +1129,15 @@ namespace ElvoFen
 
             UIntPtr res;
 
-            string tries = string.Empty;
-            int leftBracket;
+            string title = string.Empty;
+            int suffixStart;
 
             // The last "- " in the title marks the application suffix, for example "Doc - Part -
             // App" yields "- App"; a title without that marker, or a null title, throws here and
             // the exception reaches the catch in CaptureSelectedText.
-            tries = GetWindowTitle(hWnd);
-            leftBracket = tries.LastIndexOf("- ");
-            string furthestRight = tries.Substring(leftBracket);
+            title = GetWindowTitle(hWnd);
+            suffixStart = title.LastIndexOf("- ");
+            string furthestRight = title.Substring(suffixStart);
             if (furthestRight.Contains("Internet Explorer"))
             {
                 
@@ -1166,12 +1163,10 @@ namespace ElvoFen
                         UIntPtr.Zero,
                         IntPtr.Zero,
                         SendMessageTimeoutFlags.SMTO_ABORTIFHUNG, 1000, out res);
-                    object test = ObjectFromLresult(
+                    doc = ObjectFromLresult(
                                         res,
                                         typeof(IHTMLDocument2).GUID,
-                                        IntPtr.Zero);
-                                        
-                    doc = test as IHTMLDocument2;
+                                        IntPtr.Zero) as IHTMLDocument2;
 
                     return doc.url;
                 }
@@ -1355,7 +1350,7 @@ namespace ElvoFen
                 if (mWordDoc != null)
                     Marshal.ReleaseComObject(mWordDoc);
                 mWordVersion = 0;
-                wordDoc = null;
+                wordSourcePrefix = null;
                 
             }
             catch
