@@ -442,79 +442,79 @@ namespace ElvoFen
                                         break;
                                     case Word.WdColorIndex.wdBlack:
 
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue0;}" + @"{\highlight1" + "    } " + source, strblack, captureTime, url, Word.WdColorIndex.wdAuto, 
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.BLACK_RTF + @"{\highlight1" + "    } " + source, strblack, captureTime, url, Word.WdColorIndex.wdAuto, 
                                             ""));
                                         strblack = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdBlue:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue255;}" + @"{\highlight1" + "    } " +  source, strblue, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.BLUE_RTF + @"{\highlight1" + "    } " +  source, strblue, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strblue = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdTurquoise:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue255;}" + @"{\highlight1" + "    } " + source, strturquoise, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.TURQUOISE_RTF + @"{\highlight1" + "    } " + source, strturquoise, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strturquoise = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdBrightGreen:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue0;}" + @"{\highlight1" + "    } " + source, strbrightGreen, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.BRIGHT_GREEN_RTF + @"{\highlight1" + "    } " + source, strbrightGreen, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strbrightGreen = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdPink:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue255;}" + @"{\highlight1" + "    } " + source, strpink, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.PINK_RTF + @"{\highlight1" + "    } " + source, strpink, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strpink = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdRed:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue0;}" + @"{\highlight1" + "    } " + source, strred, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.RED_RTF + @"{\highlight1" + "    } " + source, strred, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strred = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdYellow:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green255\blue0;}" + @"{\highlight1" + "    } " + source, stryellow, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.YELLOW_RTF + @"{\highlight1" + "    } " + source, stryellow, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         stryellow = string.Empty;
 
                                         break;
                                     case Word.WdColorIndex.wdDarkBlue:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue128;}" + @"{\highlight1" + "    } " + source, strdarkBlue, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.DARK_BLUE_RTF + @"{\highlight1" + "    } " + source, strdarkBlue, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strdarkBlue = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdTeal:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue128;}" + @"{\highlight1" + "    } " + source, strTeal, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.TEAL_RTF + @"{\highlight1" + "    } " + source, strTeal, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strTeal = string.Empty;
                                         break;
 
                                     case Word.WdColorIndex.wdGreen:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue0;}" + @"{\highlight1" + "    } " + source, strgreen, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.GREEN_RTF + @"{\highlight1" + "    } " + source, strgreen, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strgreen = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdViolet:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue128;}" + @"{\highlight1" + "    } " + source, strviolet, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.VIOLET_RTF + @"{\highlight1" + "    } " + source, strviolet, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strviolet = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdDarkRed:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue0;}" + @"{\highlight1" + "    } " + source, strdarkRed, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.DARK_RED_RTF + @"{\highlight1" + "    } " + source, strdarkRed, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strdarkRed = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdDarkYellow:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue0;}" + @"{\highlight1" + "    } " + source, strdarkYellow, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.DARK_YELLOW_RTF + @"{\highlight1" + "    } " + source, strdarkYellow, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strdarkYellow = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdGray50:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue128;}" + @"{\highlight1" + "    } " + source, strgray50, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.GREY_50_RTF + @"{\highlight1" + "    } " + source, strgray50, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strgray50 = string.Empty;
                                         break;
                                     case Word.WdColorIndex.wdGray25:
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red192\green192\blue192;}" + @"{\highlight1" + "    } " + source, strgray25, captureTime, url, Word.WdColorIndex.wdAuto,
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.GREY_25_RTF + @"{\highlight1" + "    } " + source, strgray25, captureTime, url, Word.WdColorIndex.wdAuto,
                                             ""));
                                         strgray25 = string.Empty;
                                         break;
@@ -621,92 +621,92 @@ namespace ElvoFen
                                 case Word.WdColorIndex.wdBlack:
                                     if (strblack.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue0;}" + @"{\highlight1" + "    } " + source, strblack, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.BLACK_RTF + @"{\highlight1" + "    } " + source, strblack, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdBlue:
                                     if (strblue.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue255;}" + @"{\highlight1" + "    } " + source, strblue, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.BLUE_RTF + @"{\highlight1" + "    } " + source, strblue, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdTurquoise:
                                     if (strturquoise.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue255;}" + @"{\highlight1" + "    } " + source, strturquoise, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.TURQUOISE_RTF + @"{\highlight1" + "    } " + source, strturquoise, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdBrightGreen:
                                     if (strbrightGreen.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green255\blue0;}" + @"{\highlight1" + "    } " + source, strbrightGreen, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.BRIGHT_GREEN_RTF + @"{\highlight1" + "    } " + source, strbrightGreen, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdPink:
                                     if (strpink.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue255;}" + @"{\highlight1" + "    } " + source, strpink, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.PINK_RTF + @"{\highlight1" + "    } " + source, strpink, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdRed:
                                     if (strred.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green0\blue0;}" + @"{\highlight1" + "    } " + source, strred, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.RED_RTF + @"{\highlight1" + "    } " + source, strred, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdYellow:
                                     if (stryellow.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red255\green255\blue0;}" + @"{\highlight1" + "    } " + source, stryellow, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.YELLOW_RTF + @"{\highlight1" + "    } " + source, stryellow, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdDarkBlue:
                                     if (strdarkBlue.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green0\blue128;}" + @"{\highlight1" + "    } " + source, strdarkBlue, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.DARK_BLUE_RTF + @"{\highlight1" + "    } " + source, strdarkBlue, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdTeal:
                                     if (strTeal.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue128;}" + @"{\highlight1" + "    } " + source, strTeal, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.TEAL_RTF + @"{\highlight1" + "    } " + source, strTeal, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdGreen:
                                     if (strgreen.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red0\green128\blue0;}" + @"{\highlight1" + "    } " + source, strgreen, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.GREEN_RTF + @"{\highlight1" + "    } " + source, strgreen, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdViolet:
                                     if (strviolet.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue128;}" + @"{\highlight1" + "    } " + source, strviolet, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.VIOLET_RTF + @"{\highlight1" + "    } " + source, strviolet, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdDarkRed:
 
                                     if (strdarkRed.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green0\blue0;}" + @"{\highlight1" + "    } " + source, strdarkRed, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.DARK_RED_RTF + @"{\highlight1" + "    } " + source, strdarkRed, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdDarkYellow:
                                     if (strdarkYellow.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue0;}" + @"{\highlight1" + "    } " + source, strdarkYellow, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.DARK_YELLOW_RTF + @"{\highlight1" + "    } " + source, strdarkYellow, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdGray50:
                                     if (strgray50.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red128\green128\blue128;}" + @"{\highlight1" + "    } " + source, strgray50, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.GREY_50_RTF + @"{\highlight1" + "    } " + source, strgray50, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 case Word.WdColorIndex.wdGray25:
                                     if (strgray25.Length > 0)
                                     {
-                                        retVal.Add(new C_CaptureItemData("{" + @"\colortbl" + @" ;\red192\green192\blue192;}" + @"{\highlight1" + "    } " + source, strgray25, captureTime, url, Word.WdColorIndex.wdAuto, ""));
+                                        retVal.Add(new C_CaptureItemData(C_CaptureUtils.GREY_25_RTF + @"{\highlight1" + "    } " + source, strgray25, captureTime, url, Word.WdColorIndex.wdAuto, ""));
                                     }
                                     break;
                                 default:
