@@ -204,14 +204,11 @@ namespace ElvoFen
         {
             get
             {
-				string MyRestrRTFGraphics = mText.Replace("fs24", "fs20");
-                mText = MyRestrRTFGraphics;
-				string RTF_Def = string.Empty;
+				mText = mText.Replace("fs24", "fs20");
 				// With the format d, day 5 prints as 5, while ToRTFImage uses dd and prints 05;
 				// the month abbreviation follows the current culture.
-				RTF_Def = "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20{\\b " + mTitle + " (" + mDate.ToString("d MMM yyyy"
+				return "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20{\\b " + mTitle + " (" + mDate.ToString("d MMM yyyy"
 					) + ")}\\par " + mText + "\\par\\par{\\b Source: } " + mSource + "}";
-				return RTF_Def;
             }
         }
 
@@ -223,10 +220,8 @@ namespace ElvoFen
         {
             get
             {
-                string retVal=string.Empty;
-                retVal = "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20 " + mText + "\\par{\\b Source: } " +
+                return "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20 " + mText + "\\par{\\b Source: } " +
                         mSource + "}";
-                return retVal;
             }
         }
 
@@ -234,21 +229,15 @@ namespace ElvoFen
         {
             get
             {
-                string retVal = string.Empty;
-				string RTF_Def = "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20{\\b " + mTitle + " (" + mDate.ToString("dd MMM yyyy"
+				return "{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fnil\\fcharset0 Arial;}}\\fs20{\\b " + mTitle + " (" + mDate.ToString("dd MMM yyyy"
 					) + ")}\\par " ;
-                retVal = RTF_Def;
-                retVal = RTF_Def;
-                return retVal;
             }
         }
 
         public string ToPlainText()
         {
-            string retVal = string.Empty;
-            retVal = mTitle + " (" + mDate.ToShortDateString() + ")" +
+            return mTitle + " (" + mDate.ToShortDateString() + ")" +
                      "\r\n" + mText + "\r\nSource: " + mSource;
-            return retVal;
         }
 
         /// <summary>

@@ -127,62 +127,62 @@ namespace ElvoFen
 		{
 			try
             {
-                string returnk = string.Empty;
+                string retVal = string.Empty;
 				// This uses the same numbering as GetColourForWord, 1–7 and 9–16. Any other value,
 				// including 0, 8 and the -1 of a failed lookup, falls to white.
 				switch (index)
 				{
 					case 1:
-                        returnk = "0,0,0";
+                        retVal = "0,0,0";
 						break;
 					case 2:
-                        returnk = "0,0,255";
+                        retVal = "0,0,255";
 						break;
 					case 3:
-                        returnk = "0,255,255";
+                        retVal = "0,255,255";
 						break;
 					case 4:
-                        returnk = "0,255,0";
+                        retVal = "0,255,0";
 						break;
 					case 5:
-                        returnk = "255,0,255";
+                        retVal = "255,0,255";
 						break;
 					case 6:
-                        returnk = "255,0,0";
+                        retVal = "255,0,0";
 						break;
 					case 7:
-                        returnk = "255,255,0";
+                        retVal = "255,255,0";
 						break;
                     case 9:
-                        returnk = "0,0,128";
+                        retVal = "0,0,128";
 						break;
                     case 10:
-                        returnk = "0,128,128";
+                        retVal = "0,128,128";
 						break;
                     case 11:
-                        returnk = "0,128,0";
+                        retVal = "0,128,0";
 						break;
                     case 12:
-                        returnk = "128,0,128";
+                        retVal = "128,0,128";
 						break;
                     case 13:
-                        returnk = "128,0,0";
+                        retVal = "128,0,0";
 						break;
                     case 14:
-                        returnk = "128,128,0";
+                        retVal = "128,128,0";
 						break;
                     case 15:
-                        returnk = "128,128,128";
+                        retVal = "128,128,128";
 						break;
                     case 16:
-                        returnk = "192,192,192";
+                        retVal = "192,192,192";
 						break;
 					default:
-                        returnk = "255,255,255";
+                        retVal = "255,255,255";
 						break;
 				}
 
-                return returnk;
+                return retVal;
 			}
 			catch
             {
@@ -262,8 +262,7 @@ namespace ElvoFen
                 {
                     rt.Rtf = rtfDoc;
                     // Text returns the parsed content with control words and formatting dropped.
-                    string text = rt.Text;
-                    return text;
+                    return rt.Text;
                 }
             }
             catch
@@ -276,7 +275,7 @@ namespace ElvoFen
         /// <summary>
         /// Converts highlighted RTF code to plain text.
         /// </summary>
-        /// <param name="rtfstring"></param>
+        /// <param name="rtfString"></param>
         /// <returns></returns>
         public static string ConvertFromRTFHighlight(string rtfString)
         {
@@ -368,7 +367,7 @@ namespace ElvoFen
                 // Only the first dropped file is returned. If the clipboard holds no file-drop
                 // list, the cast gives null and the empty string is returned.
                 if (fileDrops != null)
-                    return fileDrops[0].ToString();
+                    return fileDrops[0];
 			}
 			catch
             {
