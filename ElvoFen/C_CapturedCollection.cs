@@ -240,9 +240,9 @@ namespace ElvoFen
                     cItem.HasCurrentImage = true;
 
                     // The image group is taken from "{\pict" to the first "}" after it, inclusive.
-                    int startImageTag = text.IndexOf("}", text.IndexOf(@"{\pict"));
+                    int endImageTag = text.IndexOf("}", text.IndexOf(@"{\pict"));
 
-                    string imageRTF = text.Substring(text.IndexOf(@"{\pict"), (startImageTag - text.IndexOf(@"{\pict")) + 1);
+                    string imageRTF = text.Substring(text.IndexOf(@"{\pict"), (endImageTag - text.IndexOf(@"{\pict")) + 1);
 
                     cItem.ItemData.ImageAsRTF = imageRTF;
                 }
@@ -315,7 +315,7 @@ namespace ElvoFen
                     }
 
                     int dateStart = 0;
-                    string dateStream = "";
+                    string dateText = "";
 
                     // dateStart ends as the position of the chosen "(", or -1 if there is none,
                     // and stays 0 for empty text. The checks below treat any value up to 0 as no
@@ -329,14 +329,14 @@ namespace ElvoFen
                         {
                             //Extract what should be the date; a single-digit day brings the closing
                             //bracket into the eleven characters, and it is trimmed off
-                            dateStream = retItem.GetTextArea().Text.Substring(dateStart + 1, 11).TrimEnd(')');
+                            dateText = retItem.GetTextArea().Text.Substring(dateStart + 1, 11).TrimEnd(')');
 
                             //Check the date format for an exact match
-                            if (!VerifyDate(dateStream))
+                            if (!VerifyDate(dateText))
                             {
                                 dateStart = retItem.GetTextArea().Text.LastIndexOf('(');
-                                dateStream = retItem.GetTextArea().Text.Substring(dateStart + 1, 11).TrimEnd(')');
-                                VerifyDate(dateStream);
+                                dateText = retItem.GetTextArea().Text.Substring(dateStart + 1, 11).TrimEnd(')');
+                                VerifyDate(dateText);
                             }
                         }
 
@@ -421,39 +421,37 @@ namespace ElvoFen
                     }
 
                     //Calculate the text block in between the opening \n and the title, the date offset and our source offset, this gets us the main body of our text
-                    int subtractSource = 0;
+                    int bodyLength = 0;
 
-                    int subtractTitle = 0;
-                    string content = string.Empty;
+                    int titleLength = 0;
 
                     if (dateStart > 0)
                     {
                         // This is the length of the text before the space that precedes "(", which
                         // is 5 for "Title (".
-                        subtractTitle = retItem.GetTextArea().Text.Substring(0, dateStart - 1).Length;
+                        titleLength = retItem.GetTextArea().Text.Substring(0, dateStart - 1).Length;
                     }
 
                     if (added)
                     {
-                        // subtractSource is the body length: the total minus the title, date, two
+                        // The body length is the total minus the title, date, two
                         // brackets, source and 5 separator characters. For a 60-character text
                         // with a 5-character title, an 11-character date and a 16-character source
                         // it is 60 − 5 − 11 − 2 − 16 − 5 = 21.
-                        subtractSource = retItem.GetTextArea().Text.Length - subtractTitle - date.Length - 2 -
+                        bodyLength = retItem.GetTextArea().Text.Length - titleLength - date.Length - 2 -
                                          retItem.ItemData.Source.Length - 5;
                     }
                     else if (retItem.GetTextArea().Text.Length > 0)
                     {
-                        subtractSource = retItem.GetTextArea().Text.Length - subtractTitle - date.Length;
+                        bodyLength = retItem.GetTextArea().Text.Length - titleLength - date.Length;
                     }
 
-                    if (subtractSource > 0)
+                    if (bodyLength > 0)
                     {
                         // The body starts two characters after the first newline; a zero or
                         // negative length leaves Text empty.
-                        content = retItem.GetTextArea().Text.Substring(retItem.GetTextArea().Text.IndexOf("\n") + 2,
-                                                                       subtractSource);
-                        retItem.ItemData.Text = content;
+                        retItem.ItemData.Text = retItem.GetTextArea().Text.Substring(retItem.GetTextArea().Text.IndexOf("\n") + 2,
+                                                                                     bodyLength);
                     }
                     else
                     {
@@ -639,7 +637,7 @@ namespace ElvoFen
                         if (File.Exists(rtfFilename))
                             File.Delete(rtfFilename);
 
-                        ci.SaveContentAsRTF(tempDir + List.IndexOf(ci) + ".rtf");
+                        ci.SaveContentAsRTF(rtfFilename);
                         iniFile.IniWriteValue("Tags", List.IndexOf(ci).ToString(), ci.Indented ? "1" : "0");
                     }
                     catch
@@ -754,8 +752,6 @@ namespace ElvoFen
                 if (openFileForm.ShowDialog() == DialogResult.OK)
                 {
                 	fName = openFileForm.FileName;
-					
-					Path.GetFileName(fName).Replace(".ccp", string.Empty);
                     
                     // The save path and last directory are updated only when a SendNewProjectName
                     // handler is attached.
@@ -868,7 +864,7 @@ namespace ElvoFen
                     {
                         // Neighbours are exchanged directly.
                         CaptureItem item = (CaptureItem) List[movefrom];
-                        List[movefrom] = (CaptureItem) List[moveto];
+                        List[movefrom] = List[moveto];
                         List[moveto] = item;
                     }
                         //Else we need to move the numbers up and down in sequence causing a full refresh of the format strings to be applied in the program
@@ -969,11 +965,11 @@ namespace ElvoFen
 
         #endregion
 
-        public static bool VerifyDate(string dateStream)
+        public static bool VerifyDate(string dateText)
         {
             // Returns true only when the whole string matches DateFormat; a null string throws
             // from Regex.IsMatch.
-            return DateFormat.IsMatch(dateStream);
+            return DateFormat.IsMatch(dateText);
         }
     }
 }
