@@ -258,7 +258,7 @@ namespace ElvoFen
 		#region Properties
 		
         /// <summary>
-        /// Getab:ble property to return the current data stored in this control.
+        /// Gettable property to return the current data stored in this control.
         /// </summary>
         public C_CaptureItemData ItemData
         {
@@ -269,7 +269,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property to check if the current item is linked to a word document.
+        /// Gettable and settable property to check if the current item is linked to a word document.
         /// </summary>
         public bool HasWordDoc
         {
@@ -287,7 +287,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property to check if the current item is linked to a PowerPoint presentation.
+        /// Gettable and settable property to check if the current item is linked to a PowerPoint presentation.
         /// </summary>
         public bool HasPPointPres
         {
@@ -305,7 +305,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property that denotes whether the current item has an attached audio note.
+        /// Gettable and settable property that denotes whether the current item has an attached audio note.
         /// </summary>
         public bool HasCurrentAudioNote
         {
@@ -322,7 +322,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property that denotes whether the current item has an attached image
+        /// Gettable and settable property that denotes whether the current item has an attached image
         /// </summary>
         public bool HasCurrentImage
         {
@@ -339,7 +339,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property denoting whether the item has been indented.
+        /// Gettable and settable property denoting whether the item has been indented.
         /// </summary>
         public bool Indented
         {
@@ -357,7 +357,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property denoting whether the item is currently being indentation-manipulated.
+        /// Gettable and settable property denoting whether the item is currently being indentation-manipulated.
         /// </summary>
         public bool Indenting
         {
@@ -374,7 +374,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property denoting whether this item has yet had its 'Typing' events added to the undo stack.
+        /// Gettable and settable property denoting whether this item has yet had its 'Typing' events added to the undo stack.
         /// </summary>
         public bool AddedTypingToUndo
         {
@@ -389,7 +389,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property controlling the visibility of the indentation picture box. Note that this also exposed implicitly as
+        /// Gettable and settable property controlling the visibility of the indentation picture box. Note that this also exposed implicitly as
         /// a part of the CaptureItem class.
         /// </summary>
         public bool IndentVisible
@@ -407,7 +407,7 @@ namespace ElvoFen
         }
 
         /// <summary>
-        /// Getab:ble and settable property. Used to determine whether the current audio associated with this item has been interrupted. 
+        /// Gettable and settable property. Used to determine whether the current audio associated with this item has been interrupted. 
         /// Note that this is overriden almost immediately after its set as part of the "finite state machine" type approach of this project.
         /// </summary>
         public bool IsInPlay
@@ -584,15 +584,9 @@ namespace ElvoFen
         /// <param name="filename">The local file system path for the desired save to be placed.</param>
         public void SaveContentAsRTF(string filename)
         {
-            try
-            {
-                // SaveFile given only a path writes RTF; an invalid path or an IO error is passed
-                // on, so the caller knows the file was not written.
-                TextArea.SaveFile(filename);
-            }
-            catch (Exception e1){
-                throw;
-            }
+            // SaveFile given only a path writes RTF; an invalid path or an IO error is passed
+            // on, so the caller knows the file was not written.
+            TextArea.SaveFile(filename);
         }
 
         /// <summary>
@@ -613,16 +607,13 @@ namespace ElvoFen
                 int footerOffset = mData.Source.Count() + 9;
 
                 string allText = GetTextArea().Text;
-                string newLine = string.Empty;
 
                 //Clean the new-lines from our string
-                string cleanedText = allText.Replace("\r\n", newLine).Replace("\n", newLine).Replace("\r", newLine);
+                string cleanedText = allText.Replace("\r\n", string.Empty).Replace("\n", string.Empty).Replace("\r", string.Empty);
                 // If the text is shorter than header plus footer, the length comes out negative
                 // and Substring throws; the catch then returns an empty string, as it does for a
                 // null Title or Source.
-                string subsetText = cleanedText.Substring(openIndex, cleanedText.Length - footerOffset - openIndex);
-
-                return subsetText;
+                return cleanedText.Substring(openIndex, cleanedText.Length - footerOffset - openIndex);
             }
             catch
             {
@@ -662,9 +653,7 @@ namespace ElvoFen
         public string GetTextFromRTB()
         {
             // Plain text only; all formatting is dropped.
-            string rtBoxText = string.Empty;
-            rtBoxText = TextArea.Text;
-            return rtBoxText;
+            return TextArea.Text;
         }
 		#endregion
 
@@ -685,7 +674,7 @@ namespace ElvoFen
                     ItemDeleted(this, null, false, this.Parent.Controls.IndexOf(this), true);
                 }
             }
-            catch (Exception e1)
+            catch
             { 
                 
             }
@@ -1040,10 +1029,9 @@ namespace ElvoFen
                 }
                 else
                 {
-                    System.Windows.Forms.MessageBoxButtons confirm = System.Windows.Forms.MessageBoxButtons.YesNo;
                     var resultOverwrite = MessageBox.Show("Overwrite current audio note?",
                   "Overwrite audio?",
-                  confirm);
+                  MessageBoxButtons.YesNo);
                     if (resultOverwrite == System.Windows.Forms.DialogResult.Yes)
                     {
                         mHasCurrentAudioNote = false;
@@ -1621,7 +1609,7 @@ namespace ElvoFen
                         {
                             // The whole file is read with encoding detection and pasted at the
                             // caret; a file that cannot be read is skipped without a message.
-                            string dataText = File.ReadAllText(itemPath.ToString());
+                            string dataText = File.ReadAllText(itemPath);
                             Clipboard.SetText(dataText);
                             TextArea.Paste();
                         }
@@ -1777,7 +1765,7 @@ namespace ElvoFen
             // this control's width and height; e.X and e.Y are already screen coordinates.
             Point pt = PointToScreen(TextArea.Location);
             int xLoc = pt.X;
-            int yLoc = PointToScreen(TextArea.Location).Y; 
+            int yLoc = pt.Y; 
 
             // The horizontal and vertical tests run in turn. The vertical one runs last, so
             // mDragInProgress ends up showing only whether the cursor is inside vertically, while
@@ -1821,16 +1809,16 @@ namespace ElvoFen
             mDataObject.DoShellDragOver(e);
 
             // Only file drags continue past this point; a link or text drag returns here.
-            var x = e.Data.GetData(DataFormats.FileDrop) as string[];
+            var files = e.Data.GetData(DataFormats.FileDrop) as string[];
 
-            if (x == null)
+            if (files == null)
             {
                 return;
             }
 
             // Only the first file is checked, and the extension test ignores case, so '.WAV'
             // matches too.
-            if (Path.GetExtension(x[0].ToString()).Equals(".wav", StringComparison.OrdinalIgnoreCase))
+            if (Path.GetExtension(files[0]).Equals(".wav", StringComparison.OrdinalIgnoreCase))
             {
                 if (!mAudioDroppedSent)
                 {
@@ -1858,16 +1846,16 @@ namespace ElvoFen
         void CaptureItem_DragDrop(object sender, DragEventArgs e)
         {
            
-            // allowChange marks a video drop, which skips the delayed insert; htmlIsImage is set
+            // isVideo marks a video drop, which skips the delayed insert; linkIsText is set
             // for links that are not images, and while it is set the Undo below does not run.
-            bool allowChange = false;
-            bool htmlIsImage = false;
+            bool isVideo = false;
+            bool linkIsText = false;
 
             e.Effect = DragDropEffects.Copy;
 
             try
             {
-                var x = e.Data.GetData(DataFormats.FileDrop) as string[];
+                var files = e.Data.GetData(DataFormats.FileDrop) as string[];
                 var html = e.Data.GetData(DataFormats.Html) as string;
 
                 // This MSHTML step sits in the outer try ahead of both branches, so an exception
@@ -1877,14 +1865,14 @@ namespace ElvoFen
                 doc.write(args);
                 HTMLImg image = (HTMLImg)doc.images.item(Type.Missing, 0);
 
-                if (x != null)
+                if (files != null)
                 {
                     // Only the first file of a multi-file drop is considered, and extensions are
                     // compared in lower case. A path that does not exist skips the switch, and the
                     // timer below is not started for it.
-                    var ext = Path.GetExtension(x[0].ToString()).ToLowerInvariant();
+                    var ext = Path.GetExtension(files[0]).ToLowerInvariant();
 
-                    if (File.Exists(x[0]))
+                    if (File.Exists(files[0]))
                     {
                         switch (ext)
                         {
@@ -1895,7 +1883,7 @@ namespace ElvoFen
                                 mItemType = DroppedItemType.CCP;
                                 if (OpenProject != null)
                                 {
-                                    OpenProject(x[0].ToString().Trim());
+                                    OpenProject(files[0].Trim());
                                 }
                                 break;
                             #endregion
@@ -1903,7 +1891,7 @@ namespace ElvoFen
                             #region Handle Text
                             case ".txt":
                                 mItemType = DroppedItemType.Text;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 break;
                             #endregion
 
@@ -1911,30 +1899,30 @@ namespace ElvoFen
                             case ".jpg":
                             case ".jpeg":
                                 mItemType = DroppedItemType.Image;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 break;
                             case ".jpe":
                                 mItemType = DroppedItemType.Image;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 break;
                             case ".bmp":
                                 mItemType = DroppedItemType.Image;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 break;
                             case ".gif":
                                 mItemType = DroppedItemType.Image;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 break;
                             case ".png":
                                 mItemType = DroppedItemType.Image;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 break;
                             #endregion
 
                             #region Handle Audio
                             case ".wav":
                                 mItemType = DroppedItemType.Audio;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 // Resetting this lets the next .wav drag raise NotifyAudioDropped
                                 // again.
                                 mAudioDroppedSent = false;
@@ -1943,24 +1931,24 @@ namespace ElvoFen
 
                             #region Handle Potential Other CCPs
                             case ".avi":
-                                // Video files set only allowChange, which later keeps
+                                // Video files set only isVideo, which later keeps
                                 // tmrDragUpdate from starting, so nothing is inserted.
-                                allowChange = true;
+                                isVideo = true;
                                 break;
                             case ".flv":
-                                allowChange = true;
+                                isVideo = true;
                                 break;
                             case ".mov":
-                                allowChange = true;
+                                isVideo = true;
                                 break;
                             case ".mp4":
-                                allowChange = true;
+                                isVideo = true;
                                 break;
                             case ".mpg":
-                                allowChange = true;
+                                isVideo = true;
                                 break;
                             case ".wmv":
-                                allowChange = true;
+                                isVideo = true;
                                 break;
                             #endregion
 
@@ -1969,7 +1957,7 @@ namespace ElvoFen
                                 // Any other extension is recorded as Other; AddDraggedItem then
                                 // only sets HasCurrentImage.
                                 mItemType = DroppedItemType.Other;
-                                mItemPath = x[0].ToString().Trim();
+                                mItemPath = files[0].Trim();
                                 break;
                         } 
                             #endregion
@@ -2060,7 +2048,7 @@ namespace ElvoFen
                         {
                             // For a link that is not an image, the URL text goes on the clipboard,
                             // and the flag set here keeps the Undo below from running.
-                            htmlIsImage = true;
+                            linkIsText = true;
                             Clipboard.SetText(url);
                         }
 
@@ -2069,7 +2057,7 @@ namespace ElvoFen
                         mDataObject.DoShellDragDrop(e);
                         
                         // Undo of any system acts (ie. link-clicks etc.).
-                        if (!htmlIsImage)
+                        if (!linkIsText)
                         {
                             // Runs only on the image-link path, where it reverts the text box's
                             // most recent undoable action.
@@ -2085,9 +2073,9 @@ namespace ElvoFen
                 
                 // File drops, videos and missing paths excepted, are inserted one tick of the 50 ms
                 // timer later, after the drop has completed; links never start the timer.
-                if (!allowChange)
+                if (!isVideo)
                 {
-                    if (x != null && File.Exists(x[0]))
+                    if (files != null && File.Exists(files[0]))
                     {
                         tmrDragUpdate.Enabled = true;
                     }
@@ -2287,7 +2275,7 @@ namespace ElvoFen
             // while inside both it keeps polling. Example: a text box at screen y 200 with a
             // height of 141 keeps the timer running for y 201 to 340.
             int xLoc = pt.X;
-            int yLoc = PointToScreen(TextArea.Location).Y;
+            int yLoc = pt.Y;
 
 
             if (Cursor.Position.X > xLoc && Cursor.Position.X < xLoc + this.Width)
