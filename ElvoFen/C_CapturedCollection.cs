@@ -684,7 +684,7 @@ namespace ElvoFen
 
 					// The archive is written under mTempDir, but the copy below reads it from
 					// tempDir, so it is found only when both name the same folder.
-					mExport.ZipFilesAgain(fileArray, mTempDir + currentProjectFileName + ".ccp");
+					mExport.ZipFiles(fileArray, mTempDir + currentProjectFileName + ".ccp");
 					mChanged = false;
 					mSaved = true;
 
@@ -709,7 +709,7 @@ namespace ElvoFen
 				    // An empty project is archived from a single "blank" entry and copied the same
 				    // way.
 				    string[] blank = {"blank"};
-					mExport.ZipFilesAgain(blank, mTempDir + currentProjectFileName + ".ccp");
+					mExport.ZipFiles(blank, mTempDir + currentProjectFileName + ".ccp");
 
 					//Delete old version of the temporary file and copy the new one to the saving location
 					if (File.Exists(savePath))

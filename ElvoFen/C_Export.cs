@@ -86,13 +86,13 @@ namespace ElvoFen
         /// Stores the arguments. The companion program's path is also looked up here, which reads
         /// the ini file and queries Windows Installer once per instance.
         /// </summary>
-        public C_Export(C_Capture inCapture, C_CapturedCollection mItemListIn, 
+        public C_Export(C_Capture inCapture, C_CapturedCollection inItemList, 
             I18N inI18N, String projectName, System.Windows.Forms.Control.ControlCollection itemControlList, 
             String tempDir, Boolean exportHeadings, Boolean exportBibliography, 
-            Boolean exportContents, RichTextBox mRichTextTempIn)
+            Boolean exportContents, RichTextBox inRichTextTemp)
         {
             mCapture = inCapture;
-            mItemList = mItemListIn;
+            mItemList = inItemList;
             controls = itemControlList;
             mI18N = inI18N;
             mCurrentProjectName = projectName;
@@ -100,7 +100,7 @@ namespace ElvoFen
             mExportHeadings = exportHeadings;
             mExportBibliography = exportBibliography;
             mExportContentsTable = exportContents;
-            mRichTextTemp = mRichTextTempIn;
+            mRichTextTemp = inRichTextTemp;
             mTalsatecIdeasPath = GetTalsatecIdeasPath();
         }
         #endregion
@@ -223,8 +223,8 @@ namespace ElvoFen
                         // goes in ahead of it.
                         if (mCapture.GetWordApp().Options.ReplaceSelection)
                         {
-                            Object missingValue = WdCollapseDirection.wdCollapseStart;
-                            s.Collapse(ref missingValue);
+                            Object collapseStart = WdCollapseDirection.wdCollapseStart;
+                            s.Collapse(ref collapseStart);
                         }
 
                         ApplyRangeStylesWord(cItem, cItem.ItemData.Title + " " + cItem.ItemData.DateTime.ToShortDateString(), 0, false);
@@ -238,8 +238,8 @@ namespace ElvoFen
                     mCapture.GetWordApp().Options.Overtype = oldOvertype;
                 }
 
-                Object unusedValue = System.Reflection.Missing.Value;
-                s.Collapse(ref unusedValue); // Set cursor position at end of pasted note.
+                Object missingValue = System.Reflection.Missing.Value;
+                s.Collapse(ref missingValue); // Set cursor position at end of pasted note.
             }
             catch
             {
@@ -579,11 +579,11 @@ namespace ElvoFen
                                 // A fill that reads back as pure black gets a white title font, so
                                 // the title text does not vanish against the fill.
                                 if (slide.Shapes.Title.Fill.ForeColor.RGB == Color.FromArgb
-                                    (System.Convert.ToInt32(0), System.Convert.ToInt32(0), System.Convert.ToInt32(0)).ToArgb())
+                                    (0, 0, 0).ToArgb())
                                 {
                                     slide.Shapes.Title.TextFrame.TextRange.Font.Color.RGB =
-                                        Color.FromArgb(System.Convert.ToInt32(255),
-                                        System.Convert.ToInt32(255), System.Convert.ToInt32(255)).ToArgb();
+                                        Color.FromArgb(255,
+                                        255, 255).ToArgb();
                                 }
                                 
                             }
@@ -643,12 +643,12 @@ namespace ElvoFen
                                     System.Convert.ToInt32(colour[1]), System.Convert.ToInt32(colour[2])).ToArgb();
 
                                 if (pres.Slides[mSlideCount].Shapes[1].Fill.ForeColor.RGB ==
-                                    Color.FromArgb(System.Convert.ToInt32(0), System.Convert.ToInt32(0),
-                                    System.Convert.ToInt32(0)).ToArgb())
+                                    Color.FromArgb(0, 0,
+                                    0).ToArgb())
                                 {
                                     pres.Slides[mSlideCount].Shapes.Title.TextFrame.TextRange.Font.Color.RGB =
-                                        Color.FromArgb(System.Convert.ToInt32(255),
-                                        System.Convert.ToInt32(255), System.Convert.ToInt32(255)).ToArgb();
+                                        Color.FromArgb(255,
+                                        255, 255).ToArgb();
                                 }
                             }
 
@@ -730,8 +730,8 @@ namespace ElvoFen
                 if (index < 0 || index > mItemList.Count)
                     return;
                 
-                Object missingStart = WdCollapseDirection.wdCollapseEnd;
-                app.Selection.Collapse(ref missingStart);
+                Object collapseToEnd = WdCollapseDirection.wdCollapseEnd;
+                app.Selection.Collapse(ref collapseToEnd);
                 // Incremented before use, so the first citation after a reset is Cap1; an
                 // exception further down still leaves this number consumed.
                 mCitationIndex++;
@@ -788,8 +788,8 @@ namespace ElvoFen
                 Object Count = System.Reflection.Missing.Value;
                 app.Selection.Move(ref Unit, ref Count);
 
-                Object missingEnd = WdCollapseDirection.wdCollapseEnd;
-                app.Selection.Collapse(ref missingEnd);
+                Object collapseAfterMove = WdCollapseDirection.wdCollapseEnd;
+                app.Selection.Collapse(ref collapseAfterMove);
                 app.Selection.InsertParagraphAfter();
             }
             catch
@@ -866,7 +866,7 @@ namespace ElvoFen
             // Checks first whether Word was already running. If it was, a new document is added
             // for the export; otherwise the current document of the session reached through
             // GetWordApp is used.
-            mLoadedInitialDoc = (mCapture.HasMWordRunning() == true) ? false : true;
+            mLoadedInitialDoc = !mCapture.HasMWordRunning();
 
             if (!mCapture.WordIsInstalled())
             {
@@ -877,20 +877,20 @@ namespace ElvoFen
 
             // A null application means no Word session could be reached, and the export stops
             // without a message.
-            Microsoft.Office.Interop.Word.Application a = mCapture.GetWordApp();
-            if (a == null)
+            Microsoft.Office.Interop.Word.Application app = mCapture.GetWordApp();
+            if (app == null)
                 return;
 
             try
             {
-                a.ActiveWindow.WindowState = Microsoft.Office.Interop.Word.WdWindowState.wdWindowStateMaximize;
-                Microsoft.Office.Interop.Word.Document tempDoc = a.ActiveDocument;
+                app.ActiveWindow.WindowState = Microsoft.Office.Interop.Word.WdWindowState.wdWindowStateMaximize;
+                Microsoft.Office.Interop.Word.Document tempDoc = app.ActiveDocument;
                 Microsoft.Office.Interop.Word.Document currentWordDoc;
                 int endOfDoc;
                 Object missingValue = System.Reflection.Missing.Value;
 
                 if (!mLoadedInitialDoc)
-                    currentWordDoc = a.Documents.Add(ref missingValue, 
+                    currentWordDoc = app.Documents.Add(ref missingValue, 
                         ref missingValue, ref missingValue, ref missingValue);
                 else
                     currentWordDoc = tempDoc;
@@ -945,10 +945,10 @@ namespace ElvoFen
                 {
                     Object UnitStory = WdUnits.wdStory;
                     Object MoveType = WdMovementType.wdMove;
-                    a.Selection.EndKey(ref UnitStory, ref MoveType);
+                    app.Selection.EndKey(ref UnitStory, ref MoveType);
 
                     Object objPageBreak = WdBreakType.wdPageBreak;
-                    a.Selection.InsertBreak(ref objPageBreak);
+                    app.Selection.InsertBreak(ref objPageBreak);
 
                     AddWordText(mI18N["Bibliography"] + "\n", WordTextStyle.WTSHeading2, -1, tempDir,
                         exportingHeadings, exportingContentsTable, exportingBibliography, "");
@@ -957,7 +957,7 @@ namespace ElvoFen
                     Object text = System.Reflection.Missing.Value;
                     Object preserveFormat = System.Reflection.Missing.Value;
 
-                    a.Selection.Fields.Add(a.Selection.Range, ref type, ref text, ref preserveFormat);
+                    app.Selection.Fields.Add(app.Selection.Range, ref type, ref text, ref preserveFormat);
                 }
                 else
                 {
@@ -976,7 +976,7 @@ namespace ElvoFen
                         System.Object Start = endOfDoc;
                         System.Object End = endOfDoc;
                         Microsoft.Office.Interop.Word.Range tocLocation = 
-                            (Microsoft.Office.Interop.Word.Range)currentWordDoc.Range(ref Start, ref End);
+                            currentWordDoc.Range(ref Start, ref End);
 
                         System.Object DocumentType = System.Reflection.Missing.Value;
                         System.Object TabLeader = System.Reflection.Missing.Value;
@@ -1010,7 +1010,7 @@ namespace ElvoFen
         {
             // Same running check as the Word export: with PowerPoint already running a new
             // presentation is added, otherwise the current one is used.
-            mLoadedInitialDoc = (mCapture.HasPPointRunning() == true) ? false : true;
+            mLoadedInitialDoc = !mCapture.HasPPointRunning();
 
             if (!mCapture.PowerPointIsInstalled())
             {
@@ -1020,18 +1020,18 @@ namespace ElvoFen
             }
 
             // A null application stops the export silently, as in the Word path.
-            Microsoft.Office.Interop.PowerPoint._Application a = mCapture.GetPPointApp();
-            if (a == null)
+            Microsoft.Office.Interop.PowerPoint._Application app = mCapture.GetPPointApp();
+            if (app == null)
                 return;
 
             try
             {
-                a.WindowState = Microsoft.Office.Interop.PowerPoint.PpWindowState.ppWindowMaximized;
+                app.WindowState = Microsoft.Office.Interop.PowerPoint.PpWindowState.ppWindowMaximized;
 
-                Microsoft.Office.Interop.PowerPoint.Presentation tempPres = a.ActivePresentation;
+                Microsoft.Office.Interop.PowerPoint.Presentation tempPres = app.ActivePresentation;
 
                 if (!mLoadedInitialDoc)
-                    a.Presentations.Add(MsoTriState.msoTrue);
+                    app.Presentations.Add(MsoTriState.msoTrue);
 
                 // The title slide uses style 0 with no colour and an item index of -1, so no audio
                 // is looked up for it.
@@ -1229,21 +1229,21 @@ namespace ElvoFen
         /// party.
         /// </summary>
         /// <param name="filesToZip">String array.</param>
-        /// <param name="targetDir">Directory file will be saved in.</param>
-        public void ZipFilesAgain(String[] filesToZip, String targetDir)
+        /// <param name="zipPath">Path of the archive to write.</param>
+        public void ZipFiles(String[] filesToZip, String zipPath)
         {
             // Saves the archive under a space-free name and, when the name had spaces, copies it
             // back to the requested name and deletes the underscored file. For example, "My
             // notes.zip" is saved as "My_notes.zip" and then copied to "My notes.zip".
             Boolean filenameHasSpaces = false;
-            String filename = Path.GetFileName(targetDir);
+            String filename = Path.GetFileName(zipPath);
             String filenameWithUnderscores = filename.Replace(" ", "_");
 
             if (filename.Contains(" "))
             {
                 // Replace works on the whole path string, so every occurrence of the file name
-                // inside targetDir is changed, not just the last segment.
-                targetDir = targetDir.Replace(filename, filenameWithUnderscores);
+                // inside zipPath is changed, not just the last segment.
+                zipPath = zipPath.Replace(filename, filenameWithUnderscores);
                 filenameHasSpaces = true;
             }
 
@@ -1259,16 +1259,16 @@ namespace ElvoFen
                             zip.AddFile(f, "");
                     }
 
-                    zip.Save(targetDir);
+                    zip.Save(zipPath);
 
-                    if (File.Exists(targetDir))
+                    if (File.Exists(zipPath))
                     {
                         if (filenameHasSpaces)
                         {
                             // File.Copy does not overwrite, so an existing file at the spaced name
                             // makes it throw, and the underscored archive is then left in place.
-                            File.Copy(targetDir, targetDir.Replace(filenameWithUnderscores, filename));
-                            File.Delete(targetDir);
+                            File.Copy(zipPath, zipPath.Replace(filenameWithUnderscores, filename));
+                            File.Delete(zipPath);
                         }
                     }
                 }
@@ -1282,12 +1282,12 @@ namespace ElvoFen
         /// Extracts all files from a zip file into the target directory.
         /// </summary>
         /// <param name="targetDir">Directory the files will be extracted to.</param>
-        /// <param name="sourceDir">Zip file to read.</param>
-        public void ExtractFiles(String targetDir, String sourceDir)
+        /// <param name="zipPath">Zip file to read.</param>
+        public void ExtractFiles(String targetDir, String zipPath)
         {
             // ZipFile.Read throws for a missing or unreadable archive, and nothing here catches
             // it, so the caller receives the exception.
-            using (ZipFile zip = ZipFile.Read(sourceDir))
+            using (ZipFile zip = ZipFile.Read(zipPath))
             {
                 // baseDir is the absolute target, defaulting to the current directory, with a
                 // trailing separator added so the prefix test cannot match a sibling such as
