@@ -185,7 +185,7 @@ namespace ElvoFen
         if (e.Item.Selected || e.Item.Pressed)
         {
           backgroundBrush = new LinearGradientBrush(
-          bounds, System.Drawing.Color.White, System.Drawing.Color.Goldenrod, 90, true);
+          bounds, buttonColour1, buttonColour2, 90, true);
 
           e.Graphics.FillRectangle(backgroundBrush, 0, 0, e.Item.Width, e.Item.Height);
           backgroundBrush.Dispose();

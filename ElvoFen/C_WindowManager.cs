@@ -128,7 +128,7 @@ namespace ElvoFen
             // captions are cut. A zero return, for an empty caption or an invalid handle, gives
             // null rather than an empty string.
             StringBuilder buffer = new StringBuilder(256);
-            if (GetWindowText((nint)hWnd, buffer, 256) > 0)
+            if (GetWindowText(hWnd, buffer, 256) > 0)
             {
                 return buffer.ToString();
             }
@@ -156,7 +156,7 @@ namespace ElvoFen
                 mKillThread = true;
                 mCurrentWindowHandle = System.IntPtr.Zero;
                 mFGWindowHandle = System.IntPtr.Zero;
-                mLastWindowHandle = System.IntPtr.Zero; ;
+                mLastWindowHandle = System.IntPtr.Zero;
                 mTrackWindows = null;
             }
             catch { }

@@ -27,8 +27,8 @@ namespace ElvoFen
 
         #region " FIELDS "
         private bool mbDown;//Capture mode on/off
-        private int nOldX;//starting X coordinate as starting point fof rectangle
-        private int nOldY;//starting Y coordinate as starting point fof rectangle
+        private int nOldX;//starting X coordinate as starting point of rectangle
+        private int nOldY;//starting Y coordinate as starting point of rectangle
         /// <summary>
         /// Set by a double click or by a release that did not move on one axis. While it is true,
         /// MouseUp sends and adds nothing, and MouseUp clears it again at its end.
@@ -183,8 +183,7 @@ namespace ElvoFen
                 {
                     // Clone keeps only cropArea. For example, a 1920×1080 image with area
                     // (41,51,59,69) yields a 59×69 bitmap.
-                    Bitmap disposablebitmap = bitmap.Clone(cropArea, bitmap.PixelFormat);
-                    return disposablebitmap;
+                    return bitmap.Clone(cropArea, bitmap.PixelFormat);
                 }
                 catch //Return the original image if cropping fails
                 {
