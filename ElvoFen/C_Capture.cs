@@ -1015,34 +1015,34 @@ namespace ElvoFen
                 string title = GetWindowTitle(hWnd);
                 if (title.Contains(" - Windows Internet Explorer"))
                 {
-                    mCurrentSourceType = 0;
+                    mCurrentSourceType = SourceTypes.Internet;
                     return title.Replace(" - Windows Internet Explorer", string.Empty);
                 }
                 else if (title.EndsWith(" - Microsoft Word") || title.EndsWith(" - Word"))
                 {
-                    mCurrentSourceType = 1;
+                    mCurrentSourceType = SourceTypes.File;
                     // Replace removes every occurrence of a suffix, not only the trailing one, so
                     // a title containing it twice loses both.
                     return title.Replace(" - Microsoft Word", string.Empty).Replace(" - Word", string.Empty);
                 }
                 else if (title.Contains(" - Adobe Reader"))
                 {
-                    mCurrentSourceType = 1;
+                    mCurrentSourceType = SourceTypes.File;
                     return title.Replace(" - Adobe Reader", string.Empty);
                 }
                 else if (title.Contains(" - Mozilla Firefox"))
                 {
-                    mCurrentSourceType = 0;
+                    mCurrentSourceType = SourceTypes.Internet;
                     return title.Replace(" - Mozilla Firefox", string.Empty);
                 }
                 else if (title.Contains(" - Opera"))
                 {
-                    mCurrentSourceType = 0;
+                    mCurrentSourceType = SourceTypes.Internet;
                     return title.Replace(" - Opera", string.Empty);
                 }
                 else if (title.Contains(" - Google Chrome"))
                 {
-                    mCurrentSourceType = 0;
+                    mCurrentSourceType = SourceTypes.Internet;
                     return title.Replace(" - Google Chrome", string.Empty);
                 }
                 else
