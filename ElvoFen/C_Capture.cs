@@ -253,10 +253,10 @@ namespace ElvoFen
                 // Ctrl+C chord, and the short sleeps with DoEvents give the target time to place
                 // its selection on the clipboard before it is read.
                 keybd_event((byte)System.Windows.Forms.Keys.ControlKey, 0, 0, 0);
-                keybd_event((byte)System.Windows.Forms.Keys.C, (byte)0, 0, 0);
+                keybd_event((byte)System.Windows.Forms.Keys.C, 0, 0, 0);
                 System.Threading.Thread.Sleep(50);
                 Application.DoEvents();
-                keybd_event((byte)System.Windows.Forms.Keys.C, (byte)0, KEYEVENTF_KEYUP, 0);
+                keybd_event((byte)System.Windows.Forms.Keys.C, 0, KEYEVENTF_KEYUP, 0);
                 keybd_event((byte)System.Windows.Forms.Keys.ControlKey, 0, KEYEVENTF_KEYUP, 0);
                 System.Threading.Thread.Sleep(50);
                 Application.DoEvents();

@@ -420,7 +420,7 @@ namespace ElvoFen
         {
             // Audio is stored under a zero-based index and copied to a one-based display name:
             // index 2 reads "2.wav" and embeds "Audio note 3.wav".
-            String originalPath = tempDir + index.ToString().Trim() + ".wav";
+            String originalPath = tempDir + index.ToString() + ".wav";
             String newPath = tempDir + "Audio note " + (index + 1).ToString() + ".wav";
 
             try
@@ -695,7 +695,7 @@ namespace ElvoFen
                 if (index < 0 || index > mItemList.Count)
                     return;
 
-                String originalPath = tempDir + index.ToString().Trim() + ".wav";
+                String originalPath = tempDir + index.ToString() + ".wav";
                 String newPath = tempDir + "Audio note " + (index + 1).ToString() + ".wav";
 
                 if (File.Exists(originalPath))
@@ -748,7 +748,7 @@ namespace ElvoFen
 
                     // The title is XML-escaped, so characters such as & and < in a note title do
                     // not break the fragment passed to Sources.Add.
-                    bibItem = "<b:Source><b:Tag>Cap" + mCitationIndex.ToString().Trim() + "</b:Tag><b:SourceType>ElectronicSource</b:SourceType><b:Title>" + System.Security.SecurityElement.Escape(title.Trim())
+                    bibItem = "<b:Source><b:Tag>Cap" + mCitationIndex.ToString() + "</b:Tag><b:SourceType>ElectronicSource</b:SourceType><b:Title>" + System.Security.SecurityElement.Escape(title.Trim())
                         + "</b:Title><b:Year></b:Year><b:City></b:City><b:Publisher></b:Publisher></b:Source>";
                 }
                 else
@@ -767,7 +767,7 @@ namespace ElvoFen
                     // element.
                     title = title.Replace("(" + accessDate + ")", string.Empty).Trim();
 
-                    bibItem = "<b:Source><b:Tag>Cap" + mCitationIndex.ToString().Trim() + "</b:Tag><b:SourceType>InternetSite</b:SourceType><b:Title>" + System.Security.SecurityElement.Escape(title.Trim())
+                    bibItem = "<b:Source><b:Tag>Cap" + mCitationIndex.ToString() + "</b:Tag><b:SourceType>InternetSite</b:SourceType><b:Title>" + System.Security.SecurityElement.Escape(title.Trim())
                         + "</b:Title><b:YearAccessed>" + accessDateParts[2] + "</b:YearAccessed><b:MonthAccessed>" + accessDateParts[1] + "</b:MonthAccessed><b:DayAccessed>" +
                         accessDateParts[0] + "</b:DayAccessed><b:URL>" + source.Trim() + "</b:URL></b:Source>";
                 }
@@ -775,7 +775,7 @@ namespace ElvoFen
                 doc.Bibliography.Sources.Add(bibItem);
 
                 Object Type = WdFieldType.wdFieldCitation;
-                Object Text = "Cap" + mCitationIndex.ToString().Trim();
+                Object Text = "Cap" + mCitationIndex.ToString();
                 Object PreserveFormatting = System.Reflection.Missing.Value;
 
                 // The field text is the tag alone, matching the b:Tag of the source added just
