@@ -1265,9 +1265,8 @@ namespace ElvoFen
                     {
                         if (filenameHasSpaces)
                         {
-                            // File.Copy does not overwrite, so an existing file at the spaced name
-                            // makes it throw, and the underscored archive is then left in place.
-                            File.Copy(zipPath, zipPath.Replace(filenameWithUnderscores, filename));
+                            // The copy overwrites the spaced name's archive of an earlier save.
+                            File.Copy(zipPath, zipPath.Replace(filenameWithUnderscores, filename), true);
                             File.Delete(zipPath);
                         }
                     }

@@ -123,6 +123,31 @@ namespace ElvoFen.Tests
         }
 
         [Fact]
+        public void ProjectWithASpacedNameSavedTwiceReopensWithTheSecondSave()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, "Biology notes.ccp");
+            using (frmElvoFen window = Ui.WindowWithItems("A"))
+            {
+                RichTextBox text = Ui.Items(window)[0].GetTextArea();
+                text.AppendText(" Edit one.");
+                SaveAs(window, path);
+                text.AppendText(" Edit two.");
+                Assert.True(window.SaveProject(false));
+                window.Close();
+            }
+            using (frmElvoFen window = new frmElvoFen(path))
+            {
+                window.Show();
+                Ui.Pump();
+                Assert.Contains("Edit one. Edit two.", Ui.Items(window)[0].GetTextArea().Text);
+                window.Close();
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void TranslatedInterfaceReadsAnItemSavedInEnglish()
         {
             // The program's texts with a German copy whose source tag is translated.
